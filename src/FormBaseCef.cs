@@ -688,7 +688,7 @@ namespace WebGameShellCef1
                 return;
             }
             //注册快捷键
-            if (Program.bossHotKey1 != Win32.Keys.None)
+            if (Program.bossHotKey1 != HotKey.KeyModifiers.None)
             {
                 //注销快捷键
                 HotKey.UnregisterHotKey(this.Handle, 102);

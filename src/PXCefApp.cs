@@ -224,3 +224,58 @@ namespace WebGameShellCef1 {
     }
 
 }
+
+namespace WebGameShellCef1 {
+    internal sealed class PXCefApp : CefApp {
+        private readonly CefRenderProcessHandler renderProcessHandler = new WebGameShellCef1.browser.cef.PXRenderProcessHandler();
+
+        protected override CefRenderProcessHandler GetRenderProcessHandler() {
+            return renderProcessHandler;
+        }
+    }
+
+    /// <summary>
+    /// Answers the dump-request domain with a page that lists the request's method, URL, headers
+    /// and post data.
+    /// </summary>
+    internal sealed class PXRequestResourceHandler : CefResourceHandler {
+        private byte[] responseData;
+        private int position;
+
+        protected override bool ProcessRequest(CefRequest request, CefCallback callback) {
+            var sb = new System.Text.StringBuilder();
+            sb.Append("<html><body><h3>Method</h3><p>").Append(HttpUtility.HtmlEncode(request.Method)).Append("</p>");
+            sb.Append("<h3>URL</h3><p>").Append(HttpUtility.HtmlEncode(request.Url)).Append("</p><h3>Headers</h3><ul>");
+            var headers = request.GetHeaderMap();
+            foreach (string key in headers) {
+                sb.Append("<li>").Append(HttpUtility.HtmlEncode(key + ": " + headers[key])).Append("</li>");
+            }
+            sb.Append("</ul><h3>Post data</h3>");
+            if (request.PostData != null) {
+                foreach (var element in request.PostData.GetElements()) {
+                    sb.Append("<pre>").Append(HttpUtility.HtmlEncode(System.Text.Encoding.UTF8.GetString(element.GetBytes()))).Append("</pre>");
+                }
+            }
+            sb.Append("</body></html>");
+            responseData = System.Text.Encoding.UTF8.GetBytes(sb.ToString());
+            position = 0;
+            callback.Continue();
+            return true;
+        }
+
+        protected override void GetResponseHeaders(CefResponse response, out long responseLength, out string redirectUrl) {
+            response.MimeType = "text/html";
+            response.Status = 200;
+            response.StatusText = "OK";
+            responseLength = responseData.Length;
+            redirectUrl = null;
+        }
+
+        protected override bool ReadResponse(Stream response, int bytesToRead, out int bytesRead, CefCallback callback) {
+            bytesRead = Math.Min(bytesToRead, responseData.Length - position);
+            response.Write(responseData, position, bytesRead);
+            position += bytesRead;
+            return bytesRead > 0;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace WebGameShellCef1
+{
+    public interface INamedPipeClientCallBack
+    {
+        void OnReceiveMsg(int cmd, byte[] data);
+
+        void OnConnectionBroken(object obj);
+    }
+}

@@ -1,0 +1,7 @@
+namespace WebGameShellCef1
+{
+    public interface InterfaceAutoStartForm
+    {
+        void OnGetAutoStartUrl(string url);
+    }
+}

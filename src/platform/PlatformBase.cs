@@ -1,0 +1,6 @@
+namespace WebGameShellCef1.platform
+{
+    public class PlatformBase
+    {
+    }
+}
