@@ -37,11 +37,13 @@ namespace WebGameShellCef1.Tests
         private static Thread uiThread;
         public static int ExitCode;
 
-        /// <summary>Writes the portal's parameter line (the demo line plus extra pairs) and agent.bin.</summary>
+        /// <summary>Writes the portal's parameter line (the demo line with extra pairs) and agent.bin.</summary>
         public static void Setup(string extra = "", string agentBin = "demo|1|1")
         {
             Directory.CreateDirectory(Path.Combine(PortalData, "update"));
-            File.WriteAllText(Path.Combine(PortalData, "params.txt"), DemoParams + extra + "\n");
+            // A pair in extra replaces the demo pair of the same key, since a repeated key spoils the whole line.
+            var pairs = (DemoParams + extra).Split('&').GroupBy(p => p.Split('=')[0]).Select(g => g.Last());
+            File.WriteAllText(Path.Combine(PortalData, "params.txt"), string.Join("&", pairs) + "\n");
             foreach (var f in new[] { "params.bin", "logs.txt", "agent.bin", "devtools_resources.pak" })
             {
                 File.Delete(Path.Combine(Dir, f));
@@ -125,6 +127,20 @@ namespace WebGameShellCef1.Tests
             Start(args);
             Until(() => FormStartTiny.Ins != null && UI(() => FormStartTiny.Ins.Visible && FormStartTiny.Ins.cefWebBrowser1.WebBrowser.CefBrowser != null));
             return FormStartTiny.Ins;
+        }
+
+        /// <summary>Starts the program and hands over to the game window through the boot page.</summary>
+        public static FormBaseCef StartGame(params string[] args)
+        {
+            var launcher = StartLauncher(args);
+            UI(() => launcher.GotoUrl(BootUrl));
+            Until(() => UI(() => Application.OpenForms.OfType<FormBaseCef>().Any(f => f.Visible && GameBrowser(f) != null && GameBrowser(f).WebBrowser.CefBrowser != null)));
+            return Find<FormBaseCef>();
+        }
+
+        public static CefWebBrowser GameBrowser(FormBaseCef game)
+        {
+            return (CefWebBrowser)Get(game, "cefWebBrowser");
         }
 
         public static T UI<T>(Func<T> f)
@@ -237,7 +253,7 @@ namespace WebGameShellCef1.Tests
         [DllImport("libc")]
         private static extern int close(int fd);
 
-        /// <summary>Runs a on the UI thread with this process's stderr (where libuser32.so writes) sent to a file, and returns what was written.</summary>
+        /// <summary>Runs a with this process's stderr (where libuser32.so writes) sent to a file, and returns what was written.</summary>
         public static string Stderr(Action a)
         {
             string path = Path.GetTempFileName();
@@ -247,7 +263,7 @@ namespace WebGameShellCef1.Tests
             close(fd);
             try
             {
-                UI(a);
+                a();
             }
             finally
             {
