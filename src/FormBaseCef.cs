@@ -304,7 +304,8 @@ namespace WebGameShellCef1
                 {
                     e.Cancel = true;
                     if (cefWebBrowser != null) cefWebBrowser.Dispose();
-                    RestartApp();
+                    // Deferred: a Close() inside FormClosing closes without its events under Mono.
+                    BeginInvoke(new ShowUrlDelegate(RestartApp));
                     return;
                 }
                 else

@@ -1,0 +1,211 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Threading;
+using System.Windows.Forms;
+using WebGameShellCef1;
+using Xunit;
+
+namespace WebGameShellCef1.Tests
+{
+    public class UpdateTests : IDisposable
+    {
+        static readonly string UpdateDir = Path.Combine(App.PortalData, "update", "demo");
+        const string WrongMd5 = "0123456789abcdef0123456789abcdef";
+
+        public void Dispose()
+        {
+            if (Directory.Exists(UpdateDir)) Directory.Delete(UpdateDir, true);
+            App.Stop();
+        }
+
+        static string Md5(string path)
+        {
+            try { return BitConverter.ToString(MD5.Create().ComputeHash(File.ReadAllBytes(path))).Replace("-", "").ToLower(); }
+            catch (IOException) { return ""; }
+        }
+
+        static void Publish(string md5, string file, byte[] data)
+        {
+            Directory.CreateDirectory(UpdateDir);
+            if (data != null) File.WriteAllBytes(Path.Combine(UpdateDir, file), data);
+            File.WriteAllText(Path.Combine(UpdateDir, "version.txt"), md5 + "|" + Uri.EscapeDataString("http://login.gameportal.example/update/demo/" + file));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void FailedUpdateSaysWhyAndLauncherGoesOn(bool published)
+        {
+            App.Setup();
+            string runner = Path.Combine(App.Dir, "xunit.console.exe"), md5 = Md5(runner);
+            Publish(WrongMd5, "new.exe", published ? new byte[] { 1, 2, 3 } : null);
+            App.Start();
+            Assert.Equal("更新失败！\n" + (published ? "文件下载后md5不匹配 数据长度：3 5289df737df57326fcdd22597afb1fac:" + WrongMd5 : "下载文件失败"), App.Answer().Replace("\r", ""));
+            Assert.Equal(md5, Md5(runner));
+            // The launcher goes on: closing it asks and ends the program. (Closed from a timer tick: under Mono an
+            // Application.Exit run through Invoke, as in App.Stop, does not end a loop after two modal loops ran before it.)
+            var launcher = FormStartTiny.Ins;
+            App.UI(() =>
+            {
+                var t = new System.Windows.Forms.Timer { Interval = 10 };
+                t.Tick += (s, e) => { t.Stop(); launcher.Close(); };
+                t.Start();
+            });
+            Assert.Equal("确定退出吗？", App.Answer(DialogResult.Yes));
+            Assert.True(App.Ended());
+        }
+
+        [Fact]
+        public void UnchangedExeIsNotUpdated()
+        {
+            App.Setup();
+            string md5 = Md5(Path.Combine(App.Dir, "xunit.console.exe"));
+            Publish(md5, "missing.exe", null);
+            Tool.UPDATE_MD5 = null;
+            var launcher = App.StartLauncher();
+            App.Until(() => Tool.UPDATE_MD5 == md5);
+            Assert.True(App.UI(() => launcher.Visible && !((Form)App.Get(launcher, "formProgress")).IsHandleCreated
+                && Application.OpenForms.Cast<Form>().All(f => f.GetType().Name != "MessageBoxForm")));
+        }
+
+        [Fact]
+        public void NewerExeIsSwappedAndProgramRestarts()
+        {
+            App.Setup();
+            string dir = Path.Combine(Path.GetTempPath(), "wgs-update-" + Guid.NewGuid().ToString("N"));
+            string exe = Path.Combine(dir, "Game.exe");
+            Directory.CreateDirectory(dir);
+            try
+            {
+                foreach (var f in Directory.GetFiles(App.Dir).Where(f => f.EndsWith(".dll") || f.EndsWith(".so") || f.EndsWith("agent.bin")))
+                {
+                    File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+                }
+                File.Copy(Path.Combine(App.Dir, "WebGameShellCef1.exe"), exe);
+                File.Copy(Path.Combine(App.Dir, "WebGameShellCef1.exe.config"), exe + ".config");
+                Publish("", "Game.exe", File.ReadAllBytes(exe).Concat(new byte[] { 0 }).ToArray());
+                string md5 = Md5(Path.Combine(UpdateDir, "Game.exe"));
+                Publish(md5, "Game.exe", null);
+                Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false, WorkingDirectory = dir });
+                App.Until(() => Md5(exe) == md5 && Directory.GetFiles(dir, "*.exeold").Any(), 30000);
+                // "更新成功，即将重启程序", then Application.Restart's "确定退出吗？" (Yes is the default)
+                App.Until(() =>
+                {
+                    Process.Start(new ProcessStartInfo("xdotool", "key Return") { UseShellExecute = false }).WaitForExit();
+                    Thread.Sleep(1000);
+                    return !Directory.GetFiles(dir, "*.exeold").Any();
+                }, 30000);
+                Assert.Equal(md5, Md5(exe));
+                App.Until(() => Started(dir).Length == 1);
+            }
+            finally
+            {
+                foreach (var p in Started(dir))
+                {
+                    try { p.Kill(); p.WaitForExit(); }
+                    catch (InvalidOperationException) { }
+                }
+                Directory.Delete(dir, true);
+            }
+        }
+
+        static Process[] Started(string dir)
+        {
+            return Process.GetProcesses().Where(p =>
+            {
+                try { return File.ReadAllText("/proc/" + p.Id + "/cmdline").Contains(dir); }
+                catch (IOException) { return false; }
+            }).ToArray();
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ErrorReportFromMenuPostsDescriptionAndLogTail(bool portalUp)
+        {
+            App.Setup();
+            App.StartLauncher();
+            var form = App.UI(() => { var f = new FormNormalCef(); f.DoShow(new CefWebBrowser(), App.StartUrl); return f; });
+            string reports = Path.Combine(App.PortalData, "reports.txt");
+            File.Delete(reports);
+            if (!portalUp) App.StopPortal();
+            try
+            {
+                App.UI(() => form.BeginInvoke((Action)(() => App.Call(form, "toolStripMenuItem1_Click", form, EventArgs.Empty))));
+                FormErrorReport dlg = null;
+                App.Until(() => (dlg = App.Find<FormErrorReport>()) != null && App.UI(() => dlg.Visible));
+                App.UI(() =>
+                {
+                    ((TextBox)App.Get(dlg, "textBoxDesc")).Text = "黑屏了";
+                    File.WriteAllText(Path.Combine(App.Dir, "logs.txt"), "old lines 0123456789ABCDEF");
+                    dlg.BeginInvoke((Action)((Button)App.Get(dlg, "buttonSubmit")).PerformClick);
+                });
+                string text = App.Answer();
+                if (portalUp)
+                {
+                    Assert.Equal("提交成功，感谢您的反馈！", text);
+                    App.Until(() => !App.UI(() => dlg.Visible));
+                    Assert.Contains("desc=黑屏了\nlog=0123456789ABCDEF\nagent=demo\n", File.ReadAllText(reports));
+                }
+                else
+                {
+                    Assert.StartsWith("提交失败：", text);
+                    Assert.True(App.UI(() => dlg.Visible));
+                }
+                App.UI(() => dlg.Close());
+            }
+            finally
+            {
+                App.StartPortal();
+                App.UI(() => form.Dispose());
+            }
+        }
+
+        [Fact]
+        public void ErrorReportMenuNeedsReportUrl()
+        {
+            App.Setup();
+            App.StartLauncher();
+            Func<int> items = () => App.UI(() =>
+            {
+                using (var f = new FormNormalCef())
+                {
+                    return ((ContextMenuStrip)App.Get(f, "contextMenuStrip1")).Items.Cast<ToolStripItem>().Count(i => "errorreport".Equals(i.Tag));
+                }
+            });
+            Assert.Equal(2, items());
+            AllConfig.LOGERRORURL = "";
+            Assert.Equal(0, items());
+        }
+
+        [Fact]
+        public void EveryWindowOpensWithItsResources()
+        {
+            App.Setup();
+            App.StartLauncher();
+            var makers = new Func<Form>[]
+            {
+                () => { var f = new FormStart(new PXCefAppImpl()); f.Show(); return f; },
+                () => { var f = new FormBaseCef(); f.DoShow(new CefWebBrowser(), App.StartUrl); return f; },
+                () => { var f = new FormNormalCef(); f.DoShow(new CefWebBrowser(), App.StartUrl); return f; },
+                () => { var f = new FormBase(); f.DoShow(new ExtendedWebBrowser.WebBrowserEx(), new Uri(App.StartUrl)); return f; },
+            };
+            foreach (var make in makers)
+            {
+                var form = App.UI(make);
+                try
+                {
+                    Assert.True(App.UI(() => form.Visible && form.Icon != null), form.GetType().Name);
+                    Assert.DoesNotContain("致命错误", App.Log());
+                }
+                finally
+                {
+                    App.UI(() => form.Dispose());
+                }
+            }
+        }
+    }
+}
