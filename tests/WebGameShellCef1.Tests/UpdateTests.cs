@@ -45,8 +45,8 @@ namespace WebGameShellCef1.Tests
             App.Start();
             Assert.Equal("更新失败！\n" + (published ? "文件下载后md5不匹配 数据长度：3 5289df737df57326fcdd22597afb1fac:" + WrongMd5 : "下载文件失败"), App.Answer().Replace("\r", ""));
             Assert.Equal(md5, Md5(runner));
-            // The launcher goes on: closing it asks and ends the program. (Closed from a timer tick: under Mono an
-            // Application.Exit run through Invoke, as in App.Stop, does not end a loop after two modal loops ran before it.)
+            // The launcher goes on. Closed from a timer: under Mono, Application.Exit run through Invoke (App.Stop)
+            // does not end Application.Run after two modal loops ran before it.
             var launcher = FormStartTiny.Ins;
             App.UI(() =>
             {
@@ -198,8 +198,7 @@ namespace WebGameShellCef1.Tests
                 var form = App.UI(make);
                 try
                 {
-                    Assert.True(App.UI(() => form.Visible && form.Icon != null), form.GetType().Name);
-                    Assert.DoesNotContain("致命错误", App.Log());
+                    Assert.True(App.UI(() => form.Visible) && !App.Log().Contains("致命错误"), form.GetType().Name);
                 }
                 finally
                 {

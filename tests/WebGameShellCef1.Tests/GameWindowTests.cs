@@ -1,0 +1,120 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace WebGameShellCef1.Tests
+{
+    public class GameWindowTests : IDisposable
+    {
+        public void Dispose()
+        {
+            App.Stop();
+        }
+
+        private static void Click(FormBaseCef game, string control)
+        {
+            App.UI(() => App.Call(App.Get(game, control), "OnClick", EventArgs.Empty));
+        }
+
+        private static void Menu(FormBaseCef game, string handler)
+        {
+            App.UI(() => game.BeginInvoke((Action)(() => App.Call(game, handler, game, EventArgs.Empty))));
+        }
+
+        [Fact]
+        public void TitleBarButtonsTrayAndMenuWork()
+        {
+            App.Setup();
+            var game = App.StartGame();
+            var tray = (NotifyIcon)App.Get(game, "notifyIcon1");
+            Assert.True(App.UI(() => tray.Visible && tray.Text == "演示《测试》"));
+            Click(game, "imageButtonHide");
+            Assert.False(App.UI(() => game.Visible));
+            string calls = App.Stderr(() => App.UI(() => App.Call(game, "notifyIcon1_DoubleClick", tray, EventArgs.Empty)));
+            Assert.True(App.UI(() => game.Visible));
+            Assert.Contains("SwitchToThisWindow hwnd=0x" + App.UI(() => game.Handle).ToString("x"), calls);
+            Menu(game, "显示隐藏ToolStripMenuItem_Click");
+            App.Until(() => !App.UI(() => game.Visible));
+            Menu(game, "显示隐藏ToolStripMenuItem_Click");
+            App.Until(() => App.UI(() => game.Visible));
+            Click(game, "imageButtonSet");
+            Assert.True(App.UI(() => ((ContextMenuStrip)App.Get(game, "contextMenuStrip1")).Visible));
+            App.UI(() => game.BeginInvoke((Action)(() => Click(game, "imageButtonClose"))));
+            Assert.Equal("确认要退出游戏吗？", App.Answer(DialogResult.No));
+            Assert.True(App.UI(() => game.Visible));
+            Menu(game, "退出ToolStripMenuItem1_Click");
+            Assert.Equal("确认要退出游戏吗？", App.Answer(DialogResult.Yes));
+            App.Until(() => App.UI(() => game.IsDisposed && FormStartTiny.Ins.Visible));
+        }
+
+        private static bool HasBossKeyItem(FormBaseCef game)
+        {
+            return App.UI(() => ((ContextMenuStrip)App.Get(game, "contextMenuStrip1")).Items.Cast<ToolStripItem>().Any(i => "bosshotkey".Equals(i.Tag)));
+        }
+
+        [Fact]
+        public void BossKeyIsRegisteredAtFirstActivationAndSetByItsDialog()
+        {
+            App.Setup("&bosshotkey=1");
+            Program.bossHotKey1 = HotKey.KeyModifiers.Ctrl;
+            var game = App.StartGame();
+            // Xvfb has no window manager to activate the window, so the test raises the activation.
+            string calls = App.Stderr(() => App.UI(() => App.Call(game, "OnActivated", EventArgs.Empty)));
+            Assert.True(HasBossKeyItem(game));
+            Assert.Contains("RegisterHotKey hwnd=0x" + App.UI(() => game.Handle).ToString("x") + " id=102 mods=2 vk=68", calls);
+
+            calls = App.Stderr(() =>
+            {
+                Menu(game, "toolStripMenuItem1_Click_2");
+                App.Until(() => App.Find<FormHotKey>() != null && App.UI(() => App.Find<FormHotKey>().Visible));
+                var dialog = App.Find<FormHotKey>();
+                App.UI(() =>
+                {
+                    ((CheckBox)App.Get(dialog, "checkBoxCtrl")).Checked = false;
+                    ((CheckBox)App.Get(dialog, "checkBoxAlt")).Checked = true;
+                    ((ComboBox)App.Get(dialog, "comboBoxKey")).SelectedItem = Keys.F2;
+                    dialog.BeginInvoke((Action)((Button)App.Get(dialog, "buttonOK")).PerformClick);
+                });
+                Assert.Equal("成功注册快捷键：Alt F2", App.Answer());
+            });
+            Assert.Contains("UnregisterHotKey hwnd=0x" + App.UI(() => game.Handle).ToString("x") + " id=102", calls);
+            Assert.Contains("id=102 mods=1 vk=113", calls);
+
+            calls = App.Stderr(() =>
+            {
+                Menu(game, "toolStripMenuItem1_Click_2");
+                App.Until(() => App.UI(() => App.Find<FormHotKey>().Visible));
+                var dialog = App.Find<FormHotKey>();
+                App.UI(() =>
+                {
+                    ((CheckBox)App.Get(dialog, "checkBoxAlt")).Checked = false;
+                    dialog.BeginInvoke((Action)((Button)App.Get(dialog, "buttonOK")).PerformClick);
+                });
+                Assert.Equal("取消注册快捷键", App.Answer());
+            });
+            Assert.Contains("UnregisterHotKey", calls);
+            Assert.DoesNotContain("RegisterHotKey hwnd", calls.Replace("UnregisterHotKey hwnd", ""));
+        }
+
+        [Fact]
+        public void WithoutBossKeyTheMenuItemIsGoneAndNothingIsRegistered()
+        {
+            App.Setup();
+            Program.bossHotKey1 = HotKey.KeyModifiers.Ctrl;
+            var game = App.StartGame();
+            string calls = App.Stderr(() => App.UI(() => App.Call(game, "OnActivated", EventArgs.Empty)));
+            Assert.False(HasBossKeyItem(game));
+            Assert.DoesNotContain("RegisterHotKey", calls);
+        }
+
+        [Fact]
+        public void HotKeyMessageTogglesTheGameWindow()
+        {
+            App.Setup("&bosshotkey=1");
+            var game = App.StartGame();
+            App.UI(() => App.Call(game, "WndProc", Message.Create(game.Handle, 0x0312, (IntPtr)102, IntPtr.Zero)));
+            Assert.False(App.UI(() => game.Visible));
+        }
+    }
+}
