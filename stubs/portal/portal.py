@@ -5,8 +5,6 @@ import os
 import urllib.parse
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
-PAGE = '<!DOCTYPE html><html><head><meta charset="utf-8"><title>{0}</title></head><body><h1>{0}</h1></body></html>'
-
 
 class Handler(BaseHTTPRequestHandler):
     data = ''
@@ -46,8 +44,6 @@ class Handler(BaseHTTPRequestHandler):
             else:
                 with open(file, 'rb') as f:
                     self.answer(200, f.read(), 'application/octet-stream')
-        elif path in ('/game/start.php', '/game/phoenix_gameboot.php'):
-            self.answer(200, PAGE.format(os.path.basename(path)), 'text/html; charset=utf-8')
         else:
             self.answer(404, 'not found')
 

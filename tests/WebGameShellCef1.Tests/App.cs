@@ -40,6 +40,11 @@ namespace WebGameShellCef1.Tests
         /// <summary>Writes the portal's parameter line (the demo line with extra pairs) and agent.bin.</summary>
         public static void Setup(string extra = "", string agentBin = "demo|1|1")
         {
+            // No update is published unless a test does so: an in-process update would replace the runner exe.
+            if (Directory.Exists(Path.Combine(PortalData, "update")))
+            {
+                Directory.Delete(Path.Combine(PortalData, "update"), true);
+            }
             Directory.CreateDirectory(Path.Combine(PortalData, "update"));
             // A pair in extra replaces the demo pair of the same key, since a repeated key spoils the whole line.
             var pairs = (DemoParams + extra).Split('&').GroupBy(p => p.Split('=')[0]).Select(g => g.Last());
@@ -226,10 +231,14 @@ namespace WebGameShellCef1.Tests
                     {
                         FormStartTiny.Ins.GetType().GetField("closee", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(FormStartTiny.Ins, true);
                     }
-                    Application.Exit();
+                    // From a timer tick: after two modal loops, Mono ignores an Exit that arrives through Invoke.
+                    var timer = new System.Windows.Forms.Timer { Interval = 1 };
+                    timer.Tick += (s, e) => { timer.Dispose(); Application.Exit(); };
+                    timer.Start();
                 });
                 Assert.True(Ended(), "the program did not end");
             }
+
             foreach (var f in typeof(AllConfig).GetFields().Where(f => f.FieldType == typeof(string)))
             {
                 f.SetValue(null, "");
@@ -242,6 +251,9 @@ namespace WebGameShellCef1.Tests
             Program.bossHotKey1 = HotKey.KeyModifiers.None;
             JSMessageObject.INS.form = null;
             FormStartTiny.Ins = null;
+            // Left-over tray icons are finalized now, while the X connection that they need is open.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
 
         [DllImport("libc")]
@@ -253,8 +265,11 @@ namespace WebGameShellCef1.Tests
         [DllImport("libc")]
         private static extern int close(int fd);
 
-        /// <summary>Runs a with this process's stderr (where libuser32.so writes) sent to a file, and returns what was written.</summary>
-        public static string Stderr(Action a)
+        /// <summary>
+        /// Runs a with this process's stderr (where libuser32.so writes) sent to a file, until that
+        /// holds waitFor when given, and returns what was written.
+        /// </summary>
+        public static string Stderr(Action a, string waitFor = null)
         {
             string path = Path.GetTempFileName();
             int saved = dup(2);
@@ -264,6 +279,10 @@ namespace WebGameShellCef1.Tests
             try
             {
                 a();
+                if (waitFor != null)
+                {
+                    Until(() => File.ReadAllText(path).Contains(waitFor));
+                }
             }
             finally
             {

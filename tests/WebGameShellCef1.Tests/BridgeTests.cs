@@ -52,8 +52,8 @@ namespace WebGameShellCef1.Tests
         {
             App.Setup();
             var game = App.StartGame();
-            string calls = App.Stderr(() => Page(App.GameBrowser(game), "JS2CSharp('1001|3|500|0|0')"));
-            Assert.Contains("FlashWindowEx cbSize=32 hwnd=0x" + App.UI(() => game.Handle).ToString("x") + " flags=3 count=3 timeout=500", calls);
+            string flash = "FlashWindowEx cbSize=32 hwnd=0x" + App.UI(() => game.Handle).ToString("x") + " flags=3 count=3 timeout=500";
+            App.Stderr(() => Page(App.GameBrowser(game), "JS2CSharp('1001|3|500|0|0')"), flash);
         }
 
         [Fact]
@@ -66,6 +66,8 @@ namespace WebGameShellCef1.Tests
             App.UI(() => tray.BalloonTipShown += (s, e) => shown = true);
             Page(App.GameBrowser(game), "JS2CSharp('1002|标题|内容|3000|1|0')");
             App.Until(() => shown);
+            // Mono's balloon outlives the test otherwise, and its finalizer fails once X is gone.
+            App.UI(() => tray.Visible = false);
         }
 
         [Fact]

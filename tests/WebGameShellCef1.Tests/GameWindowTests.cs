@@ -38,14 +38,21 @@ namespace WebGameShellCef1.Tests
             App.Until(() => !App.UI(() => game.Visible));
             Menu(game, "显示隐藏ToolStripMenuItem_Click");
             App.Until(() => App.UI(() => game.Visible));
-            Click(game, "imageButtonSet");
-            Assert.True(App.UI(() => ((ContextMenuStrip)App.Get(game, "contextMenuStrip1")).Visible));
             App.UI(() => game.BeginInvoke((Action)(() => Click(game, "imageButtonClose"))));
             Assert.Equal("确认要退出游戏吗？", App.Answer(DialogResult.No));
             Assert.True(App.UI(() => game.Visible));
             Menu(game, "退出ToolStripMenuItem1_Click");
             Assert.Equal("确认要退出游戏吗？", App.Answer(DialogResult.Yes));
             App.Until(() => App.UI(() => game.IsDisposed && FormStartTiny.Ins.Visible));
+        }
+
+        [Fact]
+        public void MenuButtonOpensTheMenu()
+        {
+            App.Setup();
+            var game = App.StartGame();
+            Click(game, "imageButtonSet");
+            Assert.True(App.UI(() => ((ContextMenuStrip)App.Get(game, "contextMenuStrip1")).Visible));
         }
 
         private static bool HasBossKeyItem(FormBaseCef game)
@@ -84,7 +91,7 @@ namespace WebGameShellCef1.Tests
             calls = App.Stderr(() =>
             {
                 Menu(game, "toolStripMenuItem1_Click_2");
-                App.Until(() => App.UI(() => App.Find<FormHotKey>().Visible));
+                App.Until(() => App.UI(() => App.Find<FormHotKey>() != null && App.Find<FormHotKey>().Visible));
                 var dialog = App.Find<FormHotKey>();
                 App.UI(() =>
                 {

@@ -45,17 +45,7 @@ namespace WebGameShellCef1.Tests
             App.Start();
             Assert.Equal("更新失败！\n" + (published ? "文件下载后md5不匹配 数据长度：3 5289df737df57326fcdd22597afb1fac:" + WrongMd5 : "下载文件失败"), App.Answer().Replace("\r", ""));
             Assert.Equal(md5, Md5(runner));
-            // The launcher goes on. Closed from a timer: under Mono, Application.Exit run through Invoke (App.Stop)
-            // does not end Application.Run after two modal loops ran before it.
-            var launcher = FormStartTiny.Ins;
-            App.UI(() =>
-            {
-                var t = new System.Windows.Forms.Timer { Interval = 10 };
-                t.Tick += (s, e) => { t.Stop(); launcher.Close(); };
-                t.Start();
-            });
-            Assert.Equal("确定退出吗？", App.Answer(DialogResult.Yes));
-            Assert.True(App.Ended());
+            App.Until(() => FormStartTiny.Ins != null && App.UI(() => FormStartTiny.Ins.Visible));
         }
 
         [Fact]
