@@ -168,7 +168,7 @@ namespace WebGameShellCef1.Tests
             var sw = Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(sw.ElapsedMilliseconds < timeoutMs, "timed out");
+                Assert.True(sw.ElapsedMilliseconds < timeoutMs, "timed out; logs.txt: " + Log());
                 Thread.Sleep(50);
             }
         }
@@ -202,6 +202,40 @@ namespace WebGameShellCef1.Tests
         public static object Call(object o, string method, params object[] args)
         {
             return o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
+        }
+
+        /// <summary>Processes of this machine whose command line holds the given text.</summary>
+        public static Process[] Processes(string commandLinePart)
+        {
+            return Process.GetProcesses().Where(p =>
+            {
+                try { return File.ReadAllText("/proc/" + p.Id + "/cmdline").Contains(commandLinePart); }
+                catch (IOException) { return false; }
+            }).ToArray();
+        }
+
+        /// <summary>Kills the processes whose command line holds the given text.</summary>
+        public static void Kill(string commandLinePart)
+        {
+            foreach (var p in Processes(commandLinePart))
+            {
+                try { p.Kill(); p.WaitForExit(); }
+                catch (InvalidOperationException) { }
+            }
+        }
+
+        public static string Run(string program, string args)
+        {
+            var p = Process.Start(new ProcessStartInfo(program, args) { UseShellExecute = false, RedirectStandardOutput = true });
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return output;
+        }
+
+        /// <summary>Clicks OK or Yes of a message box shown by a program run as its own process (xdotool, real pointer events).</summary>
+        public static void ClickDialogButton()
+        {
+            Run("xdotool", "search --onlyvisible --name ^(OK|Yes)$ mousemove --window %1 5 5 click 1");
         }
 
         public static string Log()

@@ -66,6 +66,30 @@ namespace WebGameShellCef1.Tests
             App.Until(() => App.UI(() => launcher.Visible && game.IsDisposed));
         }
 
+        [Fact]
+        public void WithoutCloseBackClosingTheGameWindowEndsTheProgram()
+        {
+            // Run as its own process, since the program ends with Environment.Exit; the start page is the boot page.
+            App.Setup("&closeback=0&starturl=" + Uri.EscapeDataString(App.BootUrl));
+            string exe = Path.Combine(App.Dir, "WebGameShellCef1.exe");
+            var program = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false });
+            try
+            {
+                // The game window's top-level line in `xwininfo -root -tree`: "演示《测试》": ()  WxH+X+Y  +X+Y
+                System.Text.RegularExpressions.Match game = null;
+                App.Until(() => (game = System.Text.RegularExpressions.Regex.Match(App.Run("xwininfo", "-root -tree"), @"^     0x\w+ ""演示《测试》"": \(\)  (\d+)x\d+\+(\d+)\+(\d+)", System.Text.RegularExpressions.RegexOptions.Multiline)).Success, 30000);
+                // Click the drawn close button at the top right, then Yes in the quit prompt.
+                int right = int.Parse(game.Groups[2].Value) + int.Parse(game.Groups[1].Value);
+                App.Run("xdotool", "mousemove " + (right - 11) + " " + (int.Parse(game.Groups[3].Value) + 11) + " click 1");
+                App.Until(() => { App.ClickDialogButton(); return program.WaitForExit(1000); }, 30000);
+                Assert.Equal(0, program.ExitCode);
+            }
+            finally
+            {
+                App.Kill(exe);
+            }
+        }
+
         [Theory]
         [InlineData("demo", "http://login.gameportal.example/MainApp/index.html", false)]
         [InlineData("phoentx", "http://login.gameportal.example/MainApp/index.html", true)]

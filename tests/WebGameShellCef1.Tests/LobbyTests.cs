@@ -36,20 +36,8 @@ namespace WebGameShellCef1.Tests
                 {
                     lobby.Dispose();
                 }
-                foreach (int pid in Games())
-                {
-                    try { Process.GetProcessById(pid).Kill(); } catch (Exception) { }
-                }
+                App.Kill("PROCPARA=" + name);
             }
-        }
-
-        /// <summary>Ids of the game copies started outside this process for this test's pipes.</summary>
-        private int[] Games()
-        {
-            return Directory.GetDirectories("/proc").Select(d => Path.GetFileName(d)).Where(p => p.All(char.IsDigit)).Where(p =>
-            {
-                try { return File.ReadAllText("/proc/" + p + "/cmdline").Contains("PROCPARA=" + name); } catch (Exception) { return false; }
-            }).Select(int.Parse).ToArray();
         }
 
         private FormStartTiny Launch()
@@ -165,8 +153,7 @@ namespace WebGameShellCef1.Tests
         [Fact]
         public void RealCloseSendsExitingAndClosesThePipe()
         {
-            App.Setup();
-            File.WriteAllText(Path.Combine(App.PortalData, "params.txt"), App.DemoParams.Replace("closeback=1", "closeback=2") + "\n");
+            App.Setup("&closeback=2");
             var launcher = Launch();
             var game = HandOver(launcher);
             // With CLOSEBACK=2 the launcher ends the whole process once the game window has closed: not the test runner.
@@ -175,7 +162,7 @@ namespace WebGameShellCef1.Tests
             Assert.Equal("确认要退出游戏吗？", App.Answer(DialogResult.Yes));
             Assert.Equal((int)NamedPipeMsgMode.EXITING, Next());
             Assert.Equal(-1, Next());
-            App.Until(() => Games().Length > 0);
+            App.Until(() => App.Processes("PROCPARA=" + name).Length > 0);
         }
 
         [Fact]

@@ -84,31 +84,18 @@ namespace WebGameShellCef1.Tests
                 // "更新成功，即将重启程序", then Application.Restart's "确定退出吗？" (Yes is the default)
                 App.Until(() =>
                 {
-                    Process.Start(new ProcessStartInfo("xdotool", "key Return") { UseShellExecute = false }).WaitForExit();
+                    App.ClickDialogButton();
                     Thread.Sleep(1000);
                     return !Directory.GetFiles(dir, "*.exeold").Any();
                 }, 30000);
                 Assert.Equal(md5, Md5(exe));
-                App.Until(() => Started(dir).Length == 1);
+                App.Until(() => App.Processes(dir).Length == 1);
             }
             finally
             {
-                foreach (var p in Started(dir))
-                {
-                    try { p.Kill(); p.WaitForExit(); }
-                    catch (InvalidOperationException) { }
-                }
+                App.Kill(dir);
                 Directory.Delete(dir, true);
             }
-        }
-
-        static Process[] Started(string dir)
-        {
-            return Process.GetProcesses().Where(p =>
-            {
-                try { return File.ReadAllText("/proc/" + p.Id + "/cmdline").Contains(dir); }
-                catch (IOException) { return false; }
-            }).ToArray();
         }
 
         [Theory]
