@@ -158,6 +158,20 @@ namespace WebGameShellCef1.Tests
             return (T)target.Invoke(f);
         }
 
+        /// <summary>
+        /// Runs a later on the UI thread, from a timer tick, as a click that opens a modal dialog
+        /// must not block the test. (Mono sometimes drops a BeginInvoke made after modal loops.)
+        /// </summary>
+        public static void Post(Action a)
+        {
+            UI(() =>
+            {
+                var timer = new System.Windows.Forms.Timer { Interval = 1 };
+                timer.Tick += (s, e) => { timer.Dispose(); a(); };
+                timer.Start();
+            });
+        }
+
         public static void UI(Action a)
         {
             UI(() => { a(); return 0; });
@@ -265,11 +279,9 @@ namespace WebGameShellCef1.Tests
                     {
                         FormStartTiny.Ins.GetType().GetField("closee", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(FormStartTiny.Ins, true);
                     }
-                    // From a timer tick: after two modal loops, Mono ignores an Exit that arrives through Invoke.
-                    var timer = new System.Windows.Forms.Timer { Interval = 1 };
-                    timer.Tick += (s, e) => { timer.Dispose(); Application.Exit(); };
-                    timer.Start();
                 });
+                // From a timer tick: after two modal loops, Mono ignores an Exit that arrives through Invoke.
+                Post(Application.Exit);
                 Assert.True(Ended(), "the program did not end");
             }
 

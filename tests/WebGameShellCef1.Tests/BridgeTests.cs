@@ -104,7 +104,7 @@ namespace WebGameShellCef1.Tests
             App.Setup();
             var game = App.StartGame();
             Page(App.GameBrowser(game), "JS2CSharp('1005|要走了nnn确定吗|走|留')");
-            App.UI(() => game.BeginInvoke((Action)(() => App.Call(game, "退出ToolStripMenuItem1_Click", game, EventArgs.Empty))));
+            App.Post(() => App.Call(game, "退出ToolStripMenuItem1_Click", game, EventArgs.Empty));
             Assert.Equal("要走了" + Environment.NewLine + "确定吗", App.Answer(DialogResult.No));
             Assert.True(App.UI(() => game.Visible));
         }

@@ -61,7 +61,7 @@ namespace WebGameShellCef1.Tests
             Assert.Equal(App.BootUrl, App.UI(() => Frame(App.GameBrowser(game)).Url));
             Assert.Equal(App.StartUrl, App.UI(() => Frame(launcher.cefWebBrowser1).Url));
             Assert.Equal(AllConfig.STARTWINSIZE, App.UI(() => game.Size));
-            App.UI(() => game.BeginInvoke((Action)game.Close));
+            App.Post(game.Close);
             Assert.Equal("确认要退出游戏吗？", App.Answer(DialogResult.Yes));
             App.Until(() => App.UI(() => launcher.Visible && game.IsDisposed));
         }
@@ -169,7 +169,7 @@ namespace WebGameShellCef1.Tests
             }
             var browser = App.UI(() => App.GameBrowser(game));
             var context = App.UI(() => Frame(browser).V8Context);
-            App.UI(() => game.BeginInvoke((Action)(() => App.Call(game, "重置刷新ToolStripMenuItem_Click", game, EventArgs.Empty))));
+            App.Post(() => App.Call(game, "重置刷新ToolStripMenuItem_Click", game, EventArgs.Empty));
             Assert.Equal("确认是否刷新游戏？", App.Answer(DialogResult.Yes));
             App.Until(() => App.UI(() => Frame(browser).V8Context != context));
             Assert.Equal(pak, App.UI(() => browser.WebBrowser.CefBrowser.GetHost().HasDevTools));

@@ -19,7 +19,7 @@ namespace WebGameShellCef1.Tests
 
         private static void Menu(FormBaseCef game, string handler)
         {
-            App.UI(() => game.BeginInvoke((Action)(() => App.Call(game, handler, game, EventArgs.Empty))));
+            App.Post(() => App.Call(game, handler, game, EventArgs.Empty));
         }
 
         [Fact]
@@ -38,7 +38,7 @@ namespace WebGameShellCef1.Tests
             App.Until(() => !App.UI(() => game.Visible));
             Menu(game, "显示隐藏ToolStripMenuItem_Click");
             App.Until(() => App.UI(() => game.Visible));
-            App.UI(() => game.BeginInvoke((Action)(() => Click(game, "imageButtonClose"))));
+            App.Post(() => Click(game, "imageButtonClose"));
             Assert.Equal("确认要退出游戏吗？", App.Answer(DialogResult.No));
             Assert.True(App.UI(() => game.Visible));
             Menu(game, "退出ToolStripMenuItem1_Click");
@@ -81,7 +81,7 @@ namespace WebGameShellCef1.Tests
                     ((CheckBox)App.Get(dialog, "checkBoxCtrl")).Checked = false;
                     ((CheckBox)App.Get(dialog, "checkBoxAlt")).Checked = true;
                     ((ComboBox)App.Get(dialog, "comboBoxKey")).SelectedItem = Keys.F2;
-                    dialog.BeginInvoke((Action)((Button)App.Get(dialog, "buttonOK")).PerformClick);
+                    App.Post(((Button)App.Get(dialog, "buttonOK")).PerformClick);
                 });
                 Assert.Equal("成功注册快捷键：Alt F2", App.Answer());
             });
@@ -96,7 +96,7 @@ namespace WebGameShellCef1.Tests
                 App.UI(() =>
                 {
                     ((CheckBox)App.Get(dialog, "checkBoxAlt")).Checked = false;
-                    dialog.BeginInvoke((Action)((Button)App.Get(dialog, "buttonOK")).PerformClick);
+                    App.Post(((Button)App.Get(dialog, "buttonOK")).PerformClick);
                 });
                 Assert.Equal("取消注册快捷键", App.Answer());
             });

@@ -158,7 +158,7 @@ namespace WebGameShellCef1.Tests
             var game = HandOver(launcher);
             // With CLOSEBACK=2 the launcher ends the whole process once the game window has closed: not the test runner.
             App.UI(() => game.FormClosed -= launcher.FormBaseClosedHandler);
-            App.UI(() => game.BeginInvoke((Action)game.Close));
+            App.Post(game.Close);
             Assert.Equal("确认要退出游戏吗？", App.Answer(DialogResult.Yes));
             Assert.Equal((int)NamedPipeMsgMode.EXITING, Next());
             Assert.Equal(-1, Next());

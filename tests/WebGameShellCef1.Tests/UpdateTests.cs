@@ -111,14 +111,14 @@ namespace WebGameShellCef1.Tests
             if (!portalUp) App.StopPortal();
             try
             {
-                App.UI(() => form.BeginInvoke((Action)(() => App.Call(form, "toolStripMenuItem1_Click", form, EventArgs.Empty))));
+                App.Post(() => App.Call(form, "toolStripMenuItem1_Click", form, EventArgs.Empty));
                 FormErrorReport dlg = null;
                 App.Until(() => (dlg = App.Find<FormErrorReport>()) != null && App.UI(() => dlg.Visible));
                 App.UI(() =>
                 {
                     ((TextBox)App.Get(dlg, "textBoxDesc")).Text = "黑屏了";
                     File.WriteAllText(Path.Combine(App.Dir, "logs.txt"), "old lines 0123456789ABCDEF");
-                    dlg.BeginInvoke((Action)((Button)App.Get(dlg, "buttonSubmit")).PerformClick);
+                    App.Post(((Button)App.Get(dlg, "buttonSubmit")).PerformClick);
                 });
                 string text = App.Answer();
                 if (portalUp)
