@@ -137,7 +137,12 @@ namespace WebGameShellCef1.Tests
         /// <summary>Starts the program and hands over to the game window through the boot page.</summary>
         public static FormBaseCef StartGame(params string[] args)
         {
-            var launcher = StartLauncher(args);
+            return HandOver(StartLauncher(args));
+        }
+
+        /// <summary>Sends the launcher to the boot page and waits for the game window and its browser.</summary>
+        public static FormBaseCef HandOver(FormStartTiny launcher)
+        {
             UI(() => launcher.GotoUrl(BootUrl));
             Until(() => UI(() => Application.OpenForms.OfType<FormBaseCef>().Any(f => f.Visible && GameBrowser(f) != null && GameBrowser(f).WebBrowser.CefBrowser != null)));
             return Find<FormBaseCef>();

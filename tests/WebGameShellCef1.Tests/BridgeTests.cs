@@ -113,10 +113,8 @@ namespace WebGameShellCef1.Tests
         public void WithJsQuitClosingAsksThePageAndQuitGameCodeCloses()
         {
             App.Setup("&jsquit=1");
-            var launcher = App.StartLauncher();
-            App.UI(() => launcher.GotoUrl(App.BootUrl));
-            App.Until(() => App.UI(() => App.Find<FormBaseCef>() != null && App.GameBrowser(App.Find<FormBaseCef>()) != null && App.GameBrowser(App.Find<FormBaseCef>()).WebBrowser.CefBrowser != null));
-            var game = App.Find<FormBaseCef>();
+            var game = App.StartGame();
+            var launcher = FormStartTiny.Ins;
             App.UI(() => game.Close());
             Assert.True(App.UI(() => game.Visible));
             Page(App.GameBrowser(game), "JS2CSharp('1006')");

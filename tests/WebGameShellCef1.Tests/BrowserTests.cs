@@ -54,10 +54,8 @@ namespace WebGameShellCef1.Tests
         public void CloseBackOneOpensOwnBrowserAndClosingShowsLauncherAgain()
         {
             App.Setup("&cefexpendtype=2");
-            var launcher = App.StartLauncher();
-            App.UI(() => launcher.GotoUrl(App.BootUrl));
-            App.Until(() => App.UI(() => App.Find<FormBaseCef>() != null && App.GameBrowser(App.Find<FormBaseCef>()) != null && App.GameBrowser(App.Find<FormBaseCef>()).WebBrowser.CefBrowser != null));
-            var game = App.Find<FormBaseCef>();
+            var game = App.StartGame();
+            var launcher = FormStartTiny.Ins;
             Assert.Equal(App.BootUrl, App.UI(() => Frame(App.GameBrowser(game)).Url));
             Assert.Equal(App.StartUrl, App.UI(() => Frame(launcher.cefWebBrowser1).Url));
             Assert.Equal(AllConfig.STARTWINSIZE, App.UI(() => game.Size));
@@ -75,13 +73,13 @@ namespace WebGameShellCef1.Tests
             var program = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false });
             try
             {
-                // The game window's top-level line in `xwininfo -root -tree`: "演示《测试》": ()  WxH+X+Y  +X+Y
+                // The game window's top-level line in `xwininfo -root -tree`, once at its STARTWINSIZE width: "演示《测试》": ()  WxH+X+Y
                 System.Text.RegularExpressions.Match game = null;
-                App.Until(() => (game = System.Text.RegularExpressions.Regex.Match(App.Run("xwininfo", "-root -tree"), @"^     0x\w+ ""演示《测试》"": \(\)  (\d+)x\d+\+(\d+)\+(\d+)", System.Text.RegularExpressions.RegexOptions.Multiline)).Success, 30000);
-                // Click the drawn close button at the top right, then Yes in the quit prompt.
+                App.Until(() => (game = System.Text.RegularExpressions.Regex.Match(App.Run("xwininfo", "-root -tree"), @"^     0x\w+ ""演示《测试》"": \(\)  (1000)x\d+\+(\d+)\+(\d+)", System.Text.RegularExpressions.RegexOptions.Multiline)).Success, 30000);
+                // Click the drawn close button at the top right (again while the window is still settling), then Yes in the quit prompt.
                 int right = int.Parse(game.Groups[2].Value) + int.Parse(game.Groups[1].Value);
-                App.Run("xdotool", "mousemove " + (right - 11) + " " + (int.Parse(game.Groups[3].Value) + 11) + " click 1");
-                App.Until(() => { App.ClickDialogButton(); return program.WaitForExit(1000); }, 30000);
+                string close = "mousemove " + (right - 11) + " " + (int.Parse(game.Groups[3].Value) + 11) + " click 1";
+                App.Until(() => { App.Run("xdotool", close); App.ClickDialogButton(); return program.WaitForExit(1000); }, 30000);
                 Assert.Equal(0, program.ExitCode);
             }
             finally

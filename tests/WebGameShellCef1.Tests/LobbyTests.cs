@@ -67,14 +67,6 @@ namespace WebGameShellCef1.Tests
             return read.Result;
         }
 
-        private FormBaseCef HandOver(FormStartTiny launcher)
-        {
-            App.UI(() => launcher.GotoUrl(App.BootUrl));
-            FormBaseCef game = null;
-            App.Until(() => (game = App.Find<FormBaseCef>()) != null && App.Get(Program.msghander, "form") == game);
-            return game;
-        }
-
         [Fact]
         public void HandshakeReachesLobbyAndOpenIdGoesToPortalAndStartUrl()
         {
@@ -100,7 +92,7 @@ namespace WebGameShellCef1.Tests
             Send(NamedPipeMsgMode.SHOW_WINDOW, BitConverter.GetBytes(1));
             App.Until(() => App.UI(() => launcher.Visible));
 
-            var game = HandOver(launcher);
+            var game = App.HandOver(launcher);
             Send(NamedPipeMsgMode.BRING_TO_TOP);
             Send(NamedPipeMsgMode.SHOW_WINDOW, BitConverter.GetBytes(0));
             App.Until(() => !App.UI(() => game.Visible));
@@ -155,7 +147,7 @@ namespace WebGameShellCef1.Tests
         {
             App.Setup("&closeback=2");
             var launcher = Launch();
-            var game = HandOver(launcher);
+            var game = App.HandOver(launcher);
             // With CLOSEBACK=2 the launcher ends the whole process once the game window has closed: not the test runner.
             App.UI(() => game.FormClosed -= launcher.FormBaseClosedHandler);
             App.Post(game.Close);
