@@ -12,10 +12,10 @@ namespace Xilium.CefGlue
         private readonly CefBrowserHost _host;
         private readonly CefFrame _mainFrame;
 
-        internal CefBrowser(CefClient client, CefBrowserSettings settings)
+        internal CefBrowser(CefClient client)
         {
             Client = client;
-            _host = new CefBrowserHost(this, settings);
+            _host = new CefBrowserHost();
             _mainFrame = new CefFrame(this);
         }
 
@@ -49,23 +49,13 @@ namespace Xilium.CefGlue
 
     public sealed class CefBrowserHost
     {
-        private readonly CefBrowser _browser;
-
-        internal CefBrowserHost(CefBrowser browser, CefBrowserSettings settings)
-        {
-            _browser = browser;
-            Settings = settings;
-        }
-
-        internal CefBrowserSettings Settings { get; private set; }
-
         public bool HasDevTools { get; private set; }
 
         public static void CreateBrowser(CefWindowInfo windowInfo, CefClient client, CefBrowserSettings settings, string url)
         {
             CefRuntime.Post(() =>
             {
-                var browser = new CefBrowser(client, settings);
+                var browser = new CefBrowser(client);
                 var lifeSpan = client.LifeSpanHandler;
                 if (lifeSpan != null)
                 {
@@ -73,11 +63,6 @@ namespace Xilium.CefGlue
                 }
                 browser.GetMainFrame().LoadUrl(url);
             });
-        }
-
-        public CefBrowser GetBrowser()
-        {
-            return _browser;
         }
 
         public void ShowDevTools(CefWindowInfo windowInfo, CefClient client, CefBrowserSettings browserSettings, CefPoint inspectElementAt)
@@ -106,11 +91,6 @@ namespace Xilium.CefGlue
         public bool IsMain
         {
             get { return true; }
-        }
-
-        public CefBrowser Browser
-        {
-            get { return _browser; }
         }
 
         public CefV8Context V8Context { get; private set; }
@@ -156,7 +136,7 @@ namespace Xilium.CefGlue
             {
                 ReadResource(factory.CreateHandler(_browser, this, uri.Scheme, request), request);
             }
-            V8Context = new CefV8Context(_browser, this);
+            V8Context = new CefV8Context(_browser);
             var app = CefRuntime.App;
             var renderHandler = app != null ? app.RenderProcessHandler : null;
             if (renderHandler != null)

@@ -92,13 +92,11 @@ namespace Xilium.CefGlue
         [ThreadStatic]
         private static Stack<CefV8Context> _entered;
         private readonly CefBrowser _browser;
-        private readonly CefFrame _frame;
         private readonly CefV8Value _global = CefV8Value.CreateObject();
 
-        internal CefV8Context(CefBrowser browser, CefFrame frame)
+        internal CefV8Context(CefBrowser browser)
         {
             _browser = browser;
-            _frame = frame;
         }
 
         public static CefV8Context GetCurrentContext()
@@ -124,11 +122,6 @@ namespace Xilium.CefGlue
         public CefBrowser GetBrowser()
         {
             return _browser;
-        }
-
-        public CefFrame GetFrame()
-        {
-            return _frame;
         }
     }
 }
