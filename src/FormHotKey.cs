@@ -5,7 +5,7 @@ namespace WebGameShellCef1
 {
     public partial class FormHotKey : Form
     {
-        private static bool isInited = false;
+        private static FormBaseCef initedForm = null;
 
         public FormHotKey()
         {
@@ -15,13 +15,13 @@ namespace WebGameShellCef1
         }
 
         /// <summary>
-        /// 进程内只注册一次当前的老板键
+        /// 每个游戏窗口只注册一次当前的老板键
         /// </summary>
         public static void InitBossHotKey(FormBaseCef form)
         {
-            if (!isInited)
+            if (initedForm != form)
             {
-                isInited = true;
+                initedForm = form;
                 form.UpdateBossHotKey(true);
             }
         }

@@ -300,6 +300,8 @@ namespace WebGameShellCef1.Tests
             Program.startParamsString = null;
             Program.quitNoticeText = "";
             Program.bossHotKey1 = HotKey.KeyModifiers.None;
+            Program.bossHotKey2 = Keys.D;
+            typeof(FormHotKey).GetField("initedForm", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             JSMessageObject.INS.form = null;
             FormStartTiny.Ins = null;
             // Left-over tray icons are finalized now, while the X connection that they need is open.

@@ -60,47 +60,51 @@ namespace WebGameShellCef1.Tests
             return App.UI(() => ((ContextMenuStrip)App.Get(game, "contextMenuStrip1")).Items.Cast<ToolStripItem>().Any(i => "bosshotkey".Equals(i.Tag)));
         }
 
-        [Fact]
-        public void BossKeyIsRegisteredAtFirstActivationAndSetByItsDialog()
+        /// <summary>Opens 老板键设置, sets Ctrl and the key with the dialog's own controls, clicks OK and returns what libuser32 got.</summary>
+        private static string SetBossKey(FormBaseCef game, bool ctrl, Keys key, string answer)
         {
-            App.Setup("&bosshotkey=1");
-            Program.bossHotKey1 = HotKey.KeyModifiers.Ctrl;
+            return App.Stderr(() =>
+            {
+                Menu(game, "toolStripMenuItem1_Click_2");
+                FormHotKey dialog = null;
+                App.Until(() => (dialog = App.UI(() => Application.OpenForms.OfType<FormHotKey>().FirstOrDefault(f => f.Visible))) != null);
+                App.UI(() =>
+                {
+                    ((CheckBox)App.Get(dialog, "checkBoxCtrl")).Checked = ctrl;
+                    ((ComboBox)App.Get(dialog, "comboBoxKey")).SelectedItem = key;
+                    App.Post(((Button)App.Get(dialog, "buttonOK")).PerformClick);
+                });
+                Assert.Equal(answer, App.Answer());
+            });
+        }
+
+        private static string Hwnd(FormBaseCef game)
+        {
+            return "hwnd=0x" + App.UI(() => game.Handle).ToString("x");
+        }
+
+        [Fact]
+        public void BossKeySetByItsDialogIsRegisteredForEachGameWindow()
+        {
+            App.Setup("&bosshotkey=1&cefexpendtype=2");
             var game = App.StartGame();
             // Xvfb has no window manager to activate the window, so the test raises the activation.
-            string calls = App.Stderr(() => App.UI(() => App.Call(game, "OnActivated", EventArgs.Empty)));
+            App.UI(() => App.Call(game, "OnActivated", EventArgs.Empty));
             Assert.True(HasBossKeyItem(game));
-            Assert.Contains("RegisterHotKey hwnd=0x" + App.UI(() => game.Handle).ToString("x") + " id=102 mods=2 vk=68", calls);
+            string calls = SetBossKey(game, true, Keys.F8, "成功注册快捷键：Ctrl F8");
+            Assert.Contains("UnregisterHotKey " + Hwnd(game) + " id=102", calls);
+            Assert.Contains("RegisterHotKey " + Hwnd(game) + " id=102 mods=2 vk=119", calls);
 
-            calls = App.Stderr(() =>
-            {
-                Menu(game, "toolStripMenuItem1_Click_2");
-                App.Until(() => App.Find<FormHotKey>() != null && App.UI(() => App.Find<FormHotKey>().Visible));
-                var dialog = App.Find<FormHotKey>();
-                App.UI(() =>
-                {
-                    ((CheckBox)App.Get(dialog, "checkBoxCtrl")).Checked = false;
-                    ((CheckBox)App.Get(dialog, "checkBoxAlt")).Checked = true;
-                    ((ComboBox)App.Get(dialog, "comboBoxKey")).SelectedItem = Keys.F2;
-                    App.Post(((Button)App.Get(dialog, "buttonOK")).PerformClick);
-                });
-                Assert.Equal("成功注册快捷键：Alt F2", App.Answer());
-            });
-            Assert.Contains("UnregisterHotKey hwnd=0x" + App.UI(() => game.Handle).ToString("x") + " id=102", calls);
-            Assert.Contains("id=102 mods=1 vk=113", calls);
+            Menu(game, "退出ToolStripMenuItem1_Click");
+            Assert.Equal("确认要退出游戏吗？", App.Answer(DialogResult.Yes));
+            App.Until(() => App.UI(() => game.IsDisposed && FormStartTiny.Ins.Visible));
+            var next = App.HandOver(FormStartTiny.Ins);
+            Assert.NotSame(game, next);
+            calls = App.Stderr(() => App.UI(() => App.Call(next, "OnActivated", EventArgs.Empty)));
+            Assert.Contains("RegisterHotKey " + Hwnd(next) + " id=102 mods=2 vk=119", calls);
 
-            calls = App.Stderr(() =>
-            {
-                Menu(game, "toolStripMenuItem1_Click_2");
-                App.Until(() => App.UI(() => App.Find<FormHotKey>() != null && App.Find<FormHotKey>().Visible));
-                var dialog = App.Find<FormHotKey>();
-                App.UI(() =>
-                {
-                    ((CheckBox)App.Get(dialog, "checkBoxAlt")).Checked = false;
-                    App.Post(((Button)App.Get(dialog, "buttonOK")).PerformClick);
-                });
-                Assert.Equal("取消注册快捷键", App.Answer());
-            });
-            Assert.Contains("UnregisterHotKey", calls);
+            calls = SetBossKey(next, false, Keys.F8, "取消注册快捷键");
+            Assert.Contains("UnregisterHotKey " + Hwnd(next) + " id=102", calls);
             Assert.DoesNotContain("RegisterHotKey hwnd", calls.Replace("UnregisterHotKey hwnd", ""));
         }
 
@@ -108,7 +112,6 @@ namespace WebGameShellCef1.Tests
         public void WithoutBossKeyTheMenuItemIsGoneAndNothingIsRegistered()
         {
             App.Setup();
-            Program.bossHotKey1 = HotKey.KeyModifiers.Ctrl;
             var game = App.StartGame();
             string calls = App.Stderr(() => App.UI(() => App.Call(game, "OnActivated", EventArgs.Empty)));
             Assert.False(HasBossKeyItem(game));
