@@ -216,6 +216,7 @@ namespace WebGameShellCef1
                 else
                 {
                     //使用本地参数模式
+                    paramData = null;
                     if (dic.ContainsKey("updateurlorg")) { dic["updateurlorg"] = ""; }
                     if (dic.ContainsKey("updateurlcdn")) { dic["updateurlcdn"] = ""; }
                     if (dic.ContainsKey("updateurlorg4")) { dic["updateurlorg4"] = ""; }
@@ -245,7 +246,7 @@ namespace WebGameShellCef1
             }
             try
             {
-                File.WriteAllText(paramsFile, paramData);
+                if (paramData != null) File.WriteAllText(paramsFile, paramData);
             }
             catch (Exception ex)
             {

@@ -34,6 +34,10 @@ namespace WebGameShellCef1.Tests
                 Assert.Equal("演示", AllConfig.AGENTNAME);
                 Assert.Equal("", AllConfig.UPDATEURLORG4);
                 Assert.Contains("[ERROR]远程参数获取错误", App.Log());
+                Assert.Equal(App.DemoParams, File.ReadAllText(Path.Combine(App.Dir, "params.bin")));
+                App.Stop();
+                App.StartLauncher();
+                Assert.Equal("演示", AllConfig.AGENTNAME);
             }
             finally
             {
