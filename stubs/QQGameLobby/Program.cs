@@ -46,8 +46,7 @@ namespace QQGameLobby
                 byte[] data;
                 while (NamedPipeClient.ReadMessage(pipe, out cmd, out data))
                 {
-                    string cmdName = cmd == (int)NamedPipeMsgMode.REQUEST_NEW_CONNECTION ? "REQUEST_NEW_CONNECTION" : ((NamedPipeMsgMode)cmd).ToString();
-                    Console.WriteLine("[" + name + "] " + cmdName + " " + BitConverter.ToString(data));
+                    Console.WriteLine("[" + name + "] " + (NamedPipeMsgMode)cmd + " " + BitConverter.ToString(data));
                 }
             }
             catch (IOException)

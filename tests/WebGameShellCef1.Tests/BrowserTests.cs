@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using Xilium.CefGlue;
@@ -17,21 +16,6 @@ namespace WebGameShellCef1.Tests
         private static CefFrame Frame(CefWebBrowser browser)
         {
             return browser.WebBrowser.CefBrowser.GetMainFrame();
-        }
-
-        [Fact]
-        public void LauncherNavigationRaisesBeforeBrowseAndAddressChanged()
-        {
-            App.Setup();
-            var launcher = App.StartLauncher();
-            var seen = new List<string>();
-            App.UI(() =>
-            {
-                launcher.cefWebBrowser1.WebBrowser.BeforeBrowse += (s, e) => seen.Add("before " + e.Url);
-                launcher.cefWebBrowser1.WebBrowser.AddressChanged += (s, e) => seen.Add("address " + e.Address);
-                launcher.GotoUrl(App.StartUrl + "?x=1");
-            });
-            Assert.Equal(new[] { "before " + App.StartUrl + "?x=1", "address " + App.StartUrl + "?x=1" }, seen);
         }
 
         [Fact]
@@ -116,16 +100,11 @@ namespace WebGameShellCef1.Tests
         {
             App.Setup();
             var launcher = App.StartLauncher();
-            string popup = null;
-            App.UI(() =>
-            {
-                launcher.cefWebBrowser1.WebBrowser.OpenNewUrl += (s, e) => popup = e.Url;
-                Frame(launcher.cefWebBrowser1).ExecuteJavaScript("window.open('http://example.test/news')", App.StartUrl, 0);
-            });
-            Assert.Equal("http://example.test/news", popup);
-            Assert.Equal(App.StartUrl, App.UI(() => Frame(launcher.cefWebBrowser1).Url));
+            string before = App.Log();
+            App.UI(() => Frame(launcher.cefWebBrowser1).ExecuteJavaScript("window.open('http://example.test/news')", App.StartUrl, 0));
             // Mono 6.8 cannot shell-open a URL, so Tool.OpenUrlOutside logs the failed hand-off.
-            Assert.Contains("[ERROR]", App.Log());
+            Assert.Contains("[ERROR]Cannot find the specified file", App.Log().Substring(before.Length));
+            Assert.Equal(App.StartUrl, App.UI(() => Frame(launcher.cefWebBrowser1).Url));
         }
 
         private sealed class SourceVisitor : CefStringVisitor

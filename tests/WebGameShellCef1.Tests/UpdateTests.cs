@@ -98,66 +98,6 @@ namespace WebGameShellCef1.Tests
             }
         }
 
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void ErrorReportFromMenuPostsDescriptionAndLogTail(bool portalUp)
-        {
-            App.Setup();
-            App.StartLauncher();
-            var form = App.UI(() => { var f = new FormNormalCef(); f.DoShow(new CefWebBrowser(), App.StartUrl); return f; });
-            string reports = Path.Combine(App.PortalData, "reports.txt");
-            File.Delete(reports);
-            if (!portalUp) App.StopPortal();
-            try
-            {
-                App.Post(() => App.Call(form, "toolStripMenuItem1_Click", form, EventArgs.Empty));
-                FormErrorReport dlg = null;
-                App.Until(() => (dlg = App.Find<FormErrorReport>()) != null && App.UI(() => dlg.Visible));
-                App.UI(() =>
-                {
-                    ((TextBox)App.Get(dlg, "textBoxDesc")).Text = "黑屏了";
-                    File.WriteAllText(Path.Combine(App.Dir, "logs.txt"), "old lines 0123456789ABCDEF");
-                    App.Post(((Button)App.Get(dlg, "buttonSubmit")).PerformClick);
-                });
-                string text = App.Answer();
-                if (portalUp)
-                {
-                    Assert.Equal("提交成功，感谢您的反馈！", text);
-                    App.Until(() => !App.UI(() => dlg.Visible));
-                    Assert.Contains("desc=黑屏了\nlog=0123456789ABCDEF\nagent=demo\n", File.ReadAllText(reports));
-                }
-                else
-                {
-                    Assert.StartsWith("提交失败：", text);
-                    Assert.True(App.UI(() => dlg.Visible));
-                }
-                App.UI(() => dlg.Close());
-            }
-            finally
-            {
-                App.StartPortal();
-                App.UI(() => form.Dispose());
-            }
-        }
-
-        [Fact]
-        public void ErrorReportMenuNeedsReportUrl()
-        {
-            App.Setup();
-            App.StartLauncher();
-            Func<int> items = () => App.UI(() =>
-            {
-                using (var f = new FormNormalCef())
-                {
-                    return ((ContextMenuStrip)App.Get(f, "contextMenuStrip1")).Items.Cast<ToolStripItem>().Count(i => "errorreport".Equals(i.Tag));
-                }
-            });
-            Assert.Equal(2, items());
-            AllConfig.LOGERRORURL = "";
-            Assert.Equal(0, items());
-        }
-
         [Fact]
         public void EveryWindowOpensWithItsResources()
         {

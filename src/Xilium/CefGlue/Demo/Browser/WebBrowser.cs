@@ -36,17 +36,17 @@ namespace Xilium.CefGlue.Demo.Browser
 
         internal void OnAddressChanged(string address)
         {
-            AddressChanged?.Invoke(owner, new AddressChangedEventArgs(address));
+            if (AddressChanged != null) AddressChanged(owner, new AddressChangedEventArgs(address));
         }
 
         internal void OnBeforeBrowse(string url)
         {
-            BeforeBrowse?.Invoke(owner, new UrlEventArgs(url));
+            if (BeforeBrowse != null) BeforeBrowse(owner, new UrlEventArgs(url));
         }
 
         internal void OnOpenNewUrl(string url)
         {
-            OpenNewUrl?.Invoke(owner, new UrlEventArgs(url));
+            if (OpenNewUrl != null) OpenNewUrl(owner, new UrlEventArgs(url));
         }
     }
 
