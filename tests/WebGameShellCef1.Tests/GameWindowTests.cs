@@ -33,7 +33,7 @@ namespace WebGameShellCef1.Tests
             Assert.False(App.UI(() => game.Visible));
             string calls = App.Stderr(() => App.UI(() => App.Call(game, "notifyIcon1_DoubleClick", tray, EventArgs.Empty)));
             Assert.True(App.UI(() => game.Visible));
-            Assert.Contains("SwitchToThisWindow hwnd=0x" + App.UI(() => game.Handle).ToString("x"), calls);
+            Assert.Contains("SwitchToThisWindow " + Hwnd(game), calls);
             Menu(game, "显示隐藏ToolStripMenuItem_Click");
             App.Until(() => !App.UI(() => game.Visible));
             Menu(game, "显示隐藏ToolStripMenuItem_Click");
