@@ -160,8 +160,8 @@ namespace WebGameShellCef1 {
                 STARTURL += "?pf=" + PF;
                 if (Program.msghander != null) {
 
-                    STARTURL += "&openid=" + Program.msghander.openID;
-                    STARTURL += "&openkey=" + Program.msghander.openKey;
+                    STARTURL += "&openid=" + HttpUtility.UrlEncode(Program.msghander.openID);
+                    STARTURL += "&openkey=" + HttpUtility.UrlEncode(Program.msghander.openKey);
                 }
             }
 
@@ -204,6 +204,7 @@ namespace WebGameShellCef1 {
         private InterfaceAutoStartForm _form;
         private string _game;
         private string _agent;
+        private int _port;
 
         public delegate void deleteOnGetAutoStartUrl(String String);
         private System.Net.Sockets.Socket serverSocket;
@@ -217,6 +218,7 @@ namespace WebGameShellCef1 {
             _form = form;
             _game = game;
             _agent = agent;
+            _port = port;
 
             System.Net.IPAddress ip = System.Net.IPAddress.Parse("127.0.0.1");
             try {
@@ -313,7 +315,7 @@ namespace WebGameShellCef1 {
             }
             while (myClientSocket != null) {
                 try {
-                    int k = myClientSocket.Receive(bytes, receiveLen - receiveCurLen, System.Net.Sockets.SocketFlags.None);
+                    int k = myClientSocket.Receive(bytes, receiveCurLen, receiveLen - receiveCurLen, System.Net.Sockets.SocketFlags.None);
                     if (bytes[0] == '<' && bytes[1] == 'p' && bytes[2] == 'o' && bytes[3] == 'l' && !isFirstLen) {
                         myClientSocket.Receive(bytes, 20, System.Net.Sockets.SocketFlags.None);
                         SendCrossdomain(myClientSocket);
@@ -327,10 +329,14 @@ namespace WebGameShellCef1 {
                     receiveCurLen += k;
                     if (k == 0) {
                         //close line
+                        myClientSocket.Close();
                         break;
                     }
                     //one read
                     if (receiveLen == 4) {
+                        if (receiveLen > receiveCurLen) {
+                            continue;
+                        }
                         //get head
                         receiveLen = BitConverter.ToInt32(bytes, 0);
                         receiveCurLen = 0;
@@ -349,9 +355,9 @@ namespace WebGameShellCef1 {
                             continue;
                         }
                         //get body received
+                        String msg = System.Text.Encoding.UTF8.GetString(bytes, 0, receiveLen);
                         receiveLen = 4;
                         receiveCurLen = 0;
-                        String msg = System.Text.Encoding.UTF8.GetString(bytes, 0, k);
                         String[] pchmsg = msg.Split('|');
                         if (pchmsg[0] == _game && pchmsg[1] == _agent && pchmsg[2] == "start") {
                             startUrl = pchmsg[3];
@@ -394,15 +400,20 @@ namespace WebGameShellCef1 {
                 }
 
                 if (myClientSocket != null) {
-                    int k = myClientSocket.Receive(bytes);
-                    string str = System.Text.Encoding.UTF8.GetString(bytes, 0, k);
-                    SendCrossdomain(myClientSocket);
+                    try {
+                        int k = myClientSocket.Receive(bytes);
+                        string str = System.Text.Encoding.UTF8.GetString(bytes, 0, k);
+                        SendCrossdomain(myClientSocket);
+                    } catch (Exception ex) {
+                        Tool.LogError(ex);
+                    }
                     myClientSocket.Close();
                 }
             }
         }
-        private static void SendCrossdomain(System.Net.Sockets.Socket myClientSocket) {
-            string strPolicy = "<?xml version=\"1.0\"?><cross-domain-policy><site-control permitted-cross-domain-policies=\"all\"/><allow-access-from domain=\"*\" to-ports=\"*\"/></cross-domain-policy>";
+        // Only pages of the game's own site (the host of STARTURL) may reach the auto-start port.
+        private void SendCrossdomain(System.Net.Sockets.Socket myClientSocket) {
+            string strPolicy = "<?xml version=\"1.0\"?><cross-domain-policy><site-control permitted-cross-domain-policies=\"all\"/><allow-access-from domain=\"" + new Uri(AllConfig.STARTURL).Host + "\" to-ports=\"" + _port + "\"/></cross-domain-policy>";
             if (myClientSocket != null) {
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(strPolicy);
                 myClientSocket.Send(bytes);

@@ -359,11 +359,11 @@ namespace WebGameShellCef1
                         Screen sc = Screen.PrimaryScreen;
                         Rectangle rc = Screen.GetWorkingArea(this);
 
-                        // Centres within the working area, e.g. working area 1920x1040 with size
+                        // Centres within the working area, e.g. working area 1920x1040 at 0,0 with size
                         // 1280x720 gives left 320, top 160. Size is read back after assignment, so
                         // any clamping by Min/MaximumSize is used.
-                        int left = (rc.Width - Size.Width) / 2;
-                        int top = (rc.Height - Size.Height) / 2;
+                        int left = rc.Left + (rc.Width - Size.Width) / 2;
+                        int top = rc.Top + (rc.Height - Size.Height) / 2;
 
                         Location = new Point(left, top);
                     }
@@ -719,8 +719,8 @@ namespace WebGameShellCef1
             if (m.Msg == WM_NCHITTEST && WindowState == FormWindowState.Normal)
             {
                 //鼠标移动消息 处理改变form size的问题
-                short cursorX = (short)(m.LParam.ToInt32() & 0xffff);
-                short cursorY = (short)(m.LParam.ToInt32() >> 16);
+                short cursorX = (short)(m.LParam.ToInt64() & 0xffff);
+                short cursorY = (short)(m.LParam.ToInt64() >> 16);
                 // Corners are tested before edges, and their zone is twice as wide (BOARD_SIZE * 2
                 // = 6 px) as an edge zone (3 px). A point 5 px from both the right and bottom
                 // edges is therefore a bottom-right corner, not a right edge.

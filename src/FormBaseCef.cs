@@ -48,8 +48,9 @@ namespace WebGameShellCef1
             if (m.Msg == WM_NCHITTEST && WindowState == FormWindowState.Normal)
             {
                 // LParam holds screen coordinates. Each word is cast to short so that positions
-                // left of or above the primary monitor stay negative.
-                short X = (short)(m.LParam.ToInt32() & 0xFFFF), Y = (short)(m.LParam.ToInt32() >> 16);
+                // left of or above the primary monitor stay negative; ToInt64, since a 64-bit
+                // LParam can exceed the int range.
+                short X = (short)(m.LParam.ToInt64() & 0xFFFF), Y = (short)(m.LParam.ToInt64() >> 16);
                 // Corners are tested before edges, so a point inside a 6-pixel corner square
                 // resizes diagonally. Plain edges use only a 3-pixel band.
                 if (X >= Right - CORNER_SIZE && Y >= Bottom - CORNER_SIZE) m.Result = new IntPtr(HT_BOTTOMRIGHT);
@@ -512,7 +513,7 @@ namespace WebGameShellCef1
         private void 重置刷新ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             Tool.CheckShowCefDevtools(cefWebBrowser);
-            if (MessageBox.Show("确认是否刷新游戏？", AllConfig.GAMEFULLNAME, MessageBoxButtons.YesNo) == DialogResult.Yes)
+            if (MessageBox.Show("确认是否刷新游戏？", AllConfig.GAMEFULLNAME, MessageBoxButtons.YesNo) == DialogResult.Yes && cefWebBrowser.WebBrowser.CefBrowser != null)
             {
                 cefWebBrowser.WebBrowser.CefBrowser.Reload();
             }

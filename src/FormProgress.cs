@@ -95,6 +95,7 @@ namespace WebGameShellCef1
             }
             wc.DownloadDataCompleted -= this.webclient_DownloadDataCompleted;
             wc.DownloadProgressChanged -= webclient_DownloadProgressChanged;
+            wc.Dispose();
             if (e.Error == null && e.Result.Length > 0 && !e.Cancelled)
             {
                 byte[] data = e.Result;

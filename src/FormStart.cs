@@ -208,6 +208,9 @@ namespace WebGameShellCef1
             if (Program.IS_USE_CEF)
             {
                 this.Controls.Add(this.cefWebBrowser1);
+                this.cefWebBrowser1.WebBrowser.AddressChanged += new EventHandler<AddressChangedEventArgs>(CefWebBrowser_AddressChanged);
+                this.cefWebBrowser1.WebBrowser.BeforeBrowse += new EventHandler<UrlEventArgs>(CefWebBrowser_BeforeBrowse);
+                this.cefWebBrowser1.WebBrowser.OpenNewUrl += new EventHandler<UrlEventArgs>(CefWebBrowser_OpenNewUrl);
             }
         }
         /// <summary>
@@ -527,18 +530,21 @@ namespace WebGameShellCef1
                 fc2.FormClosed += FormBaseClosedHandler;
 
                 cefWebBrowser1.Visible = true;
+                // A browser hidden since the start (start URL on the command line) has not been
+                // created yet; its page is then STARTURL.
+                string url = this.cefWebBrowser1.WebBrowser.CefBrowser != null ? this.cefWebBrowser1.WebBrowser.CefBrowser.GetMainFrame().Url : AllConfig.STARTURL;
 
                 // With CLOSEBACK "1" the game window opens its own browser at the current URL and
                 // the launcher goes back to the start page; otherwise the launcher's own browser
                 // control is handed to the game window.
                 if (AllConfig.CLOSEBACK == "1")
                 {
-                    fc2.DoShow(null, this.cefWebBrowser1.WebBrowser.CefBrowser.GetMainFrame().Url);
+                    fc2.DoShow(null, url);
                     this.GotoUrl(AllConfig.STARTURL);
                 }
                 else
                 {
-                    fc2.DoShow(cefWebBrowser1, this.cefWebBrowser1.WebBrowser.CefBrowser.GetMainFrame().Url);
+                    fc2.DoShow(cefWebBrowser1, url);
                 }
             }
         }

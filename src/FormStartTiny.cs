@@ -340,7 +340,9 @@ namespace WebGameShellCef1
 
                 if (AllConfig.CLOSEBACK == "1")
                 {
-                    fc2.DoShow(null, this.cefWebBrowser1.WebBrowser.CefBrowser.GetMainFrame().Url);
+                    // A browser hidden since the start (start URL on the command line) has not been
+                    // created yet; its page is then STARTURL.
+                    fc2.DoShow(null, this.cefWebBrowser1.WebBrowser.CefBrowser != null ? this.cefWebBrowser1.WebBrowser.CefBrowser.GetMainFrame().Url : AllConfig.STARTURL);
                     this.GotoUrl(AllConfig.STARTURL);
                 }
                 else

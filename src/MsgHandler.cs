@@ -37,10 +37,9 @@ namespace WebGameShellCef1 {
                 }
             }
 
-            // Application.Exit does not end this constructor, so the code below still creates the
-            // pipe and tries to connect.
             if (this.openID == "" || this.openKey == "" || this.pipeName == "") {
                 Application.Exit();
+                return;
             }
 
             this.pipe = new NamedPipeClient(this);
@@ -153,6 +152,7 @@ namespace WebGameShellCef1 {
             process.StartInfo.FileName = args[0];
             process.StartInfo.Arguments = sArguments;
             process.Start();
+            process.Dispose();
         }
 
         private void OnNewConnectionRefused() {

@@ -97,7 +97,10 @@ namespace WebGameShellCef1 {
                                               new Uri(System.Reflection.Assembly.GetEntryAssembly().CodeBase).LocalPath
                                             );
 
-            settings.RemoteDebuggingPort = 20480;
+            // The remote debugging port opens only where the dev tools are installed, as in Tool.CheckShowCefDevtools.
+            if (File.Exists(Path.Combine(Program.appPath, "devtools_resources.pak"))) {
+                settings.RemoteDebuggingPort = 20480;
+            }
             settings.CachePath = System.IO.Path.Combine(Program.appPath, Program.CEFCACHEPATH);
 
             var mainArgs = args;

@@ -313,25 +313,26 @@ namespace WebGameShellCef1
             {
                 if (!String.IsNullOrEmpty(msghander.openID))
                 {
-                    downurl = downurl + "&openid=" + msghander.openID;
+                    downurl = downurl + "&openid=" + System.Web.HttpUtility.UrlEncode(msghander.openID);
                 }
                 if (!String.IsNullOrEmpty(msghander.openKey))
                 {
-                    downurl = downurl + "&openkey=" + msghander.openKey;
+                    downurl = downurl + "&openkey=" + System.Web.HttpUtility.UrlEncode(msghander.openKey);
                 }
             }
 
-            downurl = downurl + "&version=" + new DateTime().Millisecond;
+            downurl = downurl + "&version=" + DateTime.Now.Millisecond;
             string ret = null;
 
             try
             {
                 System.Net.WebRequest.DefaultWebProxy = null;
-                System.Net.WebClient webclient = new System.Net.WebClient();
-                webclient.CachePolicy = new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore);
-                webclient.Proxy = null;
-                ret = webclient.DownloadString(downurl);
-                webclient.Dispose();
+                using (System.Net.WebClient webclient = new System.Net.WebClient())
+                {
+                    webclient.CachePolicy = new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore);
+                    webclient.Proxy = null;
+                    ret = webclient.DownloadString(downurl);
+                }
             }
             catch (Exception ex)
             {
@@ -363,7 +364,7 @@ namespace WebGameShellCef1
                 {
                     if (!String.IsNullOrEmpty(kvs[i]))
                     {
-                        string[] kv = kvs[i].Split('=');
+                        string[] kv = kvs[i].Split(new char[] { '=' }, 2);
                         ret.Add(kv[0], kv[1]);
                     }
                 }

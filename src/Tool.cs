@@ -79,7 +79,7 @@ namespace WebGameShellCef1
 
         public static void CheckShowCefDevtools(CefWebBrowser cefWeb)
         {
-            if (Program.IS_USE_CEF && File.Exists(Path.Combine(Program.appPath, "devtools_resources.pak")))
+            if (Program.IS_USE_CEF && File.Exists(Path.Combine(Program.appPath, "devtools_resources.pak")) && cefWeb.WebBrowser.CefBrowser != null)
             {
                 var windowInfo = Xilium.CefGlue.CefWindowInfo.Create();
                 windowInfo.SetAsPopup(IntPtr.Zero, "DevTools");
@@ -106,8 +106,10 @@ namespace WebGameShellCef1
             try
             {
                 stream = new MemoryStream(data);
-                result = new System.Drawing.Bitmap(stream);
-                result = (System.Drawing.Bitmap)result.Clone();
+                using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(stream))
+                {
+                    result = (System.Drawing.Bitmap)bmp.Clone();
+                }
             }
             catch (Exception ex)
             {
@@ -131,7 +133,11 @@ namespace WebGameShellCef1
             try
             {
                 stream = new MemoryStream(data);
-                result = System.Drawing.Image.FromStream(stream, true, true);
+                // A copy, since an image read from a stream needs that stream for its lifetime.
+                using (System.Drawing.Image image = System.Drawing.Image.FromStream(stream, true, true))
+                {
+                    result = new System.Drawing.Bitmap(image);
+                }
 
             }
             catch (Exception ex)

@@ -40,10 +40,10 @@ namespace WebGameShellCef1.Tests
             }
         }
 
-        private FormStartTiny Launch()
+        private FormStartTiny Launch(string key = "k1")
         {
             lobby = new NamedPipeServerStream("QQGAME" + name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
-            var launcher = App.StartLauncher("ID=o1,Key=k1,PROCPARA=" + name);
+            var launcher = App.StartLauncher("ID=o1,Key=" + key + ",PROCPARA=" + name);
             Assert.True(lobby.WaitForConnectionAsync().Wait(15000));
             Assert.Equal("HELLO QQGAME", Encoding.ASCII.GetString(new BinaryReader(lobby).ReadBytes(NamedPipeClient.HANDSHAKE.Length)));
             return launcher;
@@ -75,11 +75,12 @@ namespace WebGameShellCef1.Tests
                 App.PortalLog.Clear();
             }
             App.Setup("&pf=qq");
-            var launcher = Launch();
-            string url = App.StartUrl + "?pf=qq&openid=o1&openkey=k1";
+            // The key travels escaped, so '+' and '&' in it reach the portal and the page as they are.
+            var launcher = Launch("k1+&x");
+            string url = App.StartUrl + "?pf=qq&openid=o1&openkey=k1%2b%26x";
             Assert.Equal(url, AllConfig.STARTURL);
             Assert.Equal(url, App.UI(() => launcher.cefWebBrowser1.WebBrowser.CefBrowser.GetMainFrame().Url));
-            App.Until(() => { lock (App.PortalLog) { return App.PortalLog.ToString().Contains("get_start_params.php?agent=demo&") && App.PortalLog.ToString().Contains("&openid=o1&openkey=k1&"); } });
+            App.Until(() => { lock (App.PortalLog) { return App.PortalLog.ToString().Contains("get_start_params.php?agent=demo&") && App.PortalLog.ToString().Contains("&openid=o1&openkey=k1%2b%26x&"); } });
         }
 
         [Fact]
