@@ -223,7 +223,7 @@ namespace WebGameShellCef1 {
             System.Net.IPAddress ip = System.Net.IPAddress.Parse("127.0.0.1");
             try {
                 security843Socket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
-                security843Socket.Bind(new System.Net.IPEndPoint(ip, 843));
+                security843Socket.Bind(new System.Net.IPEndPoint(ip, (int)NetPortUseEnum.PolicySocket));
                 security843Socket.Listen(10);
                 security843Thread = new System.Threading.Thread(ListenSecurity843Connect);
                 security843Thread.Priority = System.Threading.ThreadPriority.Highest;

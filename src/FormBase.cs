@@ -700,9 +700,9 @@ namespace WebGameShellCef1
             {
                 //无边框窗口增加WS_MINIMIZEBOX，使任务栏可以最小化
                 CreateParams cp = base.CreateParams;
-                // 0x00020000 is WS_MINIMIZEBOX. With FormBorderStyle.None the style is otherwise
-                // missing and the taskbar button can't minimize the window.
-                cp.Style |= 0x00020000;
+                // With FormBorderStyle.None the style is otherwise missing and the taskbar button
+                // can't minimize the window.
+                cp.Style |= Tool.WS_MINIMIZEBOX;
                 return cp;
             }
         }

@@ -21,7 +21,7 @@ namespace WebGameShellCef1
                 CreateParams param = base.CreateParams;
                 // A borderless form lacks WS_MINIMIZEBOX by default. Adding it lets the taskbar
                 // minimize and restore the window.
-                param.Style |= 0x00020000; // WS_MINIMIZEBOX
+                param.Style |= Tool.WS_MINIMIZEBOX;
                 return param;
             }
         }

@@ -273,7 +273,7 @@ namespace WebGameShellCef1
             {
                 CreateParams cp = base.CreateParams;
                 // 在创建窗口时，添加WS_MINIMIZEBOX样式标志
-                cp.Style |= 0x00020000;
+                cp.Style |= Tool.WS_MINIMIZEBOX;
                 return cp;
             }
         }

@@ -99,7 +99,7 @@ namespace WebGameShellCef1 {
 
             // The remote debugging port opens only where the dev tools are installed, as in Tool.CheckShowCefDevtools.
             if (File.Exists(Path.Combine(Program.appPath, "devtools_resources.pak"))) {
-                settings.RemoteDebuggingPort = 20480;
+                settings.RemoteDebuggingPort = (int)NetPortUseEnum.CefRemoteDebugging;
             }
             settings.CachePath = System.IO.Path.Combine(Program.appPath, Program.CEFCACHEPATH);
 
