@@ -401,8 +401,7 @@ namespace WebGameShellCef1 {
 
                 if (myClientSocket != null) {
                     try {
-                        int k = myClientSocket.Receive(bytes);
-                        string str = System.Text.Encoding.UTF8.GetString(bytes, 0, k);
+                        myClientSocket.Receive(bytes);
                         SendCrossdomain(myClientSocket);
                     } catch (Exception ex) {
                         Tool.LogError(ex);

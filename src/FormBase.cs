@@ -294,10 +294,10 @@ namespace WebGameShellCef1
                     else
                     {
                         Uri target;
-                        if (Uri.TryCreate(e.Url.ToString(), UriKind.Absolute, out target)
+                        if (Uri.TryCreate(e.Url, UriKind.Absolute, out target)
                             && (target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps))
                         {
-                            Tool.OpenUrlOutside(e.Url.ToString());
+                            Tool.OpenUrlOutside(e.Url);
                         }
                     }
 
@@ -319,7 +319,6 @@ namespace WebGameShellCef1
                 
                 string[] arrq = url.Split('?');
                 //例如: http://127.0.0.1/client_command?screen=0&other=full
-                string d0 = arrq[0];
                 string param = arrq[1];
 
                 string[] arrb = param.Split('&');
@@ -344,8 +343,7 @@ namespace WebGameShellCef1
                         int w = int.Parse(arr1[0]);
                         int h = int.Parse(arr1[1]);
 
-                        Size size = new Size(w, h);
-                        Size = size;
+                        Size = new Size(w, h);
                     }
                     else if (pk == "winsize")
                     {
@@ -353,10 +351,8 @@ namespace WebGameShellCef1
                         int w = int.Parse(arr1[0]);
                         int h = int.Parse(arr1[1]);
 
-                        Size size = new Size(w, h);
-                        Size = size;
+                        Size = new Size(w, h);
 
-                        Screen sc = Screen.PrimaryScreen;
                         Rectangle rc = Screen.GetWorkingArea(this);
 
                         // Centres within the working area, e.g. working area 1920x1040 at 0,0 with size
@@ -830,8 +826,6 @@ namespace WebGameShellCef1
 
         private void createWebBrowser(ExtendedWebBrowser.WebBrowserEx old, System.Uri url)
         {
-            Uri u = url;
-
             // The new browser is added to panelWeb and navigated before the old one is disposed.
             // The panel is therefore never left without a browser, and webBrowser points at the
             // new one before the old is released.
@@ -844,7 +838,7 @@ namespace WebGameShellCef1
             web.NewWindow3 += webBrowser_NewWindow3;
             web.ObjectForScripting = JSMessageObject.INS;
             panelWeb.Controls.Add(web);
-            web.Navigate(u);
+            web.Navigate(url);
             web.ScriptErrorsSuppressed = true;
             web.AllowWebBrowserDrop = false;
 

@@ -54,11 +54,10 @@ namespace WebGameShellCef1 {
                 settings.WindowlessRenderingEnabled = false;
             }
 
-            string CEFLOGFILE = Program.CEFLOGFILE;
-            settings.LogFile = CEFLOGFILE;
+            settings.LogFile = Program.CEFLOGFILE;
             try {
                 if (!Program.IS_CEF_SUB_PROCESS)
-                    System.IO.File.Delete(CEFLOGFILE);
+                    System.IO.File.Delete(Program.CEFLOGFILE);
             } catch (Exception) { }
 
             if (string.IsNullOrEmpty(AllConfig.CEFLOGLEVEL)) {

@@ -325,8 +325,7 @@ namespace WebGameShellCef1
         }
         public static HtmlElement GetElementsRefById(HtmlDocument doc, String id)
         {
-            HtmlElement ret = findElementsById(doc.All, id);
-            return ret;
+            return findElementsById(doc.All, id);
         }
         public static HtmlElement findElementsById(HtmlElementCollection collection, String id)
         {
