@@ -206,7 +206,7 @@ namespace WebGameShellCef1 {
         private string _agent;
         private int _port;
 
-        public delegate void deleteOnGetAutoStartUrl(String String);
+        public delegate void OnGetAutoStartUrlDelegate(String url);
         private System.Net.Sockets.Socket serverSocket;
         private System.Net.Sockets.Socket security843Socket;
         private System.Threading.Thread serverThread;
@@ -372,7 +372,7 @@ namespace WebGameShellCef1 {
                             //CLOSED
                             Clear();
 
-                            ((Form)_form).Invoke(new deleteOnGetAutoStartUrl(_form.OnGetAutoStartUrl), startUrl);
+                            ((Form)_form).Invoke(new OnGetAutoStartUrlDelegate(_form.OnGetAutoStartUrl), startUrl);
 
                             break;
                         }

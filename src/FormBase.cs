@@ -109,7 +109,7 @@ namespace WebGameShellCef1
             // toggled in FormBase_SizeChanged, and both call buttonMax_Click.
             imageButtonMaxd.Location = buttonMax.Location;
             imageButtonClose.Location = buttonClose.Location;
-            imageButtonSet.Location = buttontest.Location;
+            imageButtonSet.Location = buttonSet.Location;
             //设置图片
             imageButtonHide.SetImages(bmpHiden, bmpHideo, bmpHiden);
             imageButtonMin.SetImages(bmpMinn, bmpMino, bmpMinn);
@@ -123,14 +123,14 @@ namespace WebGameShellCef1
             imageButtonMax.Click += buttonMax_Click;
             imageButtonMaxd.Click += buttonMax_Click;
             imageButtonClose.Click += buttonClose_Click;
-            imageButtonSet.Click += buttontest_Click;
+            imageButtonSet.Click += buttonSet_Click;
             //设置anchor和原来一样
             imageButtonHide.Anchor = buttonHide.Anchor;
             imageButtonMin.Anchor = buttonMin.Anchor;
             imageButtonMax.Anchor = buttonMax.Anchor;
             imageButtonMaxd.Anchor = buttonMax.Anchor;
             imageButtonClose.Anchor = buttonClose.Anchor;
-            imageButtonSet.Anchor = buttontest.Anchor;
+            imageButtonSet.Anchor = buttonSet.Anchor;
             //添加自绘按钮
             this.Controls.Add(imageButtonHide);
             this.Controls.Add(imageButtonMin);
@@ -143,7 +143,7 @@ namespace WebGameShellCef1
             buttonMin.Visible = false;
             buttonMax.Visible = false;
             buttonClose.Visible = false;
-            buttontest.Visible = false;
+            buttonSet.Visible = false;
 
             //tag属性 右键菜单去掉菜单项
             List<ToolStripItem> dellist = new List<ToolStripItem>();
@@ -851,10 +851,10 @@ namespace WebGameShellCef1
         }
         #region 按钮
 
-        private void buttontest_Click(object sender, EventArgs e)
+        private void buttonSet_Click(object sender, EventArgs e)
         {
             // Opens the menu at the button's bottom-right corner.
-            contextMenuStrip1.Show(buttontest, new Point(buttontest.Width, buttontest.Height));
+            contextMenuStrip1.Show(buttonSet, new Point(buttonSet.Width, buttonSet.Height));
         }
         #endregion
 

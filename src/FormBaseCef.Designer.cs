@@ -46,7 +46,7 @@ namespace WebGameShellCef1
             this.panelWeb = new System.Windows.Forms.Panel();
             this.buttonHide = new System.Windows.Forms.Button();
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
-            this.buttontest = new System.Windows.Forms.Button();
+            this.buttonSet = new System.Windows.Forms.Button();
             this.timerRestart = new System.Windows.Forms.Timer(this.components);
             this.timercheckcrash = new System.Windows.Forms.Timer(this.components);
             this.timerSize = new System.Windows.Forms.Timer(this.components);
@@ -196,17 +196,17 @@ namespace WebGameShellCef1
             this.pictureBox1.TabIndex = 5;
             this.pictureBox1.TabStop = false;
             // 
-            // buttontest
+            // buttonSet
             // 
-            this.buttontest.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.buttontest.Location = new System.Drawing.Point(312, 2);
-            this.buttontest.Name = "buttontest";
-            this.buttontest.Size = new System.Drawing.Size(18, 18);
-            this.buttontest.TabIndex = 6;
-            this.buttontest.TabStop = false;
-            this.buttontest.Text = "@";
-            this.buttontest.UseVisualStyleBackColor = true;
-            this.buttontest.Click += new System.EventHandler(this.buttontest_Click);
+            this.buttonSet.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.buttonSet.Location = new System.Drawing.Point(312, 2);
+            this.buttonSet.Name = "buttonSet";
+            this.buttonSet.Size = new System.Drawing.Size(18, 18);
+            this.buttonSet.TabIndex = 6;
+            this.buttonSet.TabStop = false;
+            this.buttonSet.Text = "@";
+            this.buttonSet.UseVisualStyleBackColor = true;
+            this.buttonSet.Click += new System.EventHandler(this.buttonSet_Click);
             // 
             // timerRestart
             // 
@@ -230,7 +230,7 @@ namespace WebGameShellCef1
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.DarkOliveGreen;
             this.ClientSize = new System.Drawing.Size(400, 300);
-            this.Controls.Add(this.buttontest);
+            this.Controls.Add(this.buttonSet);
             this.Controls.Add(this.pictureBox1);
             this.Controls.Add(this.buttonHide);
             this.Controls.Add(this.labelTitle);
@@ -272,7 +272,7 @@ namespace WebGameShellCef1
         private System.Windows.Forms.Panel panelWeb;
         private System.Windows.Forms.Button buttonHide;
         private System.Windows.Forms.PictureBox pictureBox1;
-        private System.Windows.Forms.Button buttontest;
+        private System.Windows.Forms.Button buttonSet;
         private System.Windows.Forms.ToolStripMenuItem 重置刷新ToolStripMenuItem;
         private System.Windows.Forms.Timer timerRestart;
         private System.Windows.Forms.Timer timercheckcrash;

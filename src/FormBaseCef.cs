@@ -123,7 +123,7 @@ namespace WebGameShellCef1
             this.imageButtonMax.Location = this.buttonMax.Location;
             this.imageButtonMaxd.Location = this.buttonMax.Location;
             this.imageButtonClose.Location = this.buttonClose.Location;
-            this.imageButtonSet.Location = this.buttontest.Location;
+            this.imageButtonSet.Location = this.buttonSet.Location;
             this.imageButtonHide.SetImages(bmpHiden, bmpHideo, bmpHiden);
             this.imageButtonMin.SetImages(bmpMinn, bmpMino, bmpMinn);
             this.imageButtonMax.SetImages(bmpMaxn, bmpMaxo, bmpMaxn);
@@ -135,13 +135,13 @@ namespace WebGameShellCef1
             this.imageButtonMax.Click += new System.EventHandler(this.buttonMax_Click);
             this.imageButtonMaxd.Click += new System.EventHandler(this.buttonMax_Click);
             this.imageButtonClose.Click += new System.EventHandler(this.buttonClose_Click);
-            this.imageButtonSet.Click += new System.EventHandler(this.buttontest_Click);
+            this.imageButtonSet.Click += new System.EventHandler(this.buttonSet_Click);
             this.imageButtonHide.Anchor = this.buttonHide.Anchor;
             this.imageButtonMin.Anchor = this.buttonMin.Anchor;
             this.imageButtonMax.Anchor = this.buttonMax.Anchor;
             this.imageButtonMaxd.Anchor = this.buttonMax.Anchor;
             this.imageButtonClose.Anchor = this.buttonClose.Anchor;
-            this.imageButtonSet.Anchor = this.buttontest.Anchor;
+            this.imageButtonSet.Anchor = this.buttonSet.Anchor;
             this.Controls.Add(this.imageButtonHide);
             this.Controls.Add(this.imageButtonMin);
             this.Controls.Add(this.imageButtonMaxd);
@@ -152,7 +152,7 @@ namespace WebGameShellCef1
             this.buttonMin.Visible = false;
             this.buttonMax.Visible = false;
             this.buttonClose.Visible = false;
-            this.buttontest.Visible = false;
+            this.buttonSet.Visible = false;
             // Items to remove are collected first, because the Items collection cannot change
             // while foreach walks it.
             var rms = new List<ToolStripItem>();
@@ -505,9 +505,9 @@ namespace WebGameShellCef1
             Tool.ReleaseWeb();
         }
 
-        private void buttontest_Click(object sender, EventArgs e)
+        private void buttonSet_Click(object sender, EventArgs e)
         {
-            contextMenuStrip1.Show(buttontest, buttontest.Width, buttontest.Height);
+            contextMenuStrip1.Show(buttonSet, buttonSet.Width, buttonSet.Height);
         }
 
         private void 重置刷新ToolStripMenuItem_Click(object sender, EventArgs e)

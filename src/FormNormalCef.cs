@@ -35,12 +35,12 @@ namespace WebGameShellCef1
             }
 
             Application.ApplicationExit += new EventHandler(Application_ApplicationExit);
-            this.LocationChanged += new EventHandler(FormBaseCef_LocationChanged);
+            this.LocationChanged += new EventHandler(FormNormalCef_LocationChanged);
         }
       
         bool isRealClose;
 
-        void FormBaseCef_LocationChanged(object sender, EventArgs e)
+        void FormNormalCef_LocationChanged(object sender, EventArgs e)
         {
             System.Windows.Forms.Screen nowScreen = Screen.FromControl(this);
             if (nowScreen == null)
@@ -308,7 +308,7 @@ namespace WebGameShellCef1
         {
             WindowShowOrHide();
         }
-        private void FormBaseCef_DoubleClick(object sender, EventArgs e)
+        private void FormNormalCef_DoubleClick(object sender, EventArgs e)
         {
             this.Capture = false;
             if (WindowState == FormWindowState.Maximized)

@@ -168,10 +168,10 @@ namespace WebGameShellCef1
             int delay = 1;
             if (!string.IsNullOrEmpty(AllConfig.STARTDELAY))
             {
-                int foo;
-                if (int.TryParse(AllConfig.STARTDELAY, out foo))
+                int parsed;
+                if (int.TryParse(AllConfig.STARTDELAY, out parsed))
                 {
-                    delay = foo;
+                    delay = parsed;
                 }
                 if (delay < 1)
                 {
@@ -526,8 +526,8 @@ namespace WebGameShellCef1
 
             if (Program.IS_USE_CEF)
             {
-                FormBaseCef fc2 = new FormBaseCef();
-                fc2.FormClosed += FormBaseClosedHandler;
+                FormBaseCef formBaseCef = new FormBaseCef();
+                formBaseCef.FormClosed += FormBaseClosedHandler;
 
                 cefWebBrowser1.Visible = true;
                 // A browser hidden since the start (start URL on the command line) has not been
@@ -539,12 +539,12 @@ namespace WebGameShellCef1
                 // control is handed to the game window.
                 if (AllConfig.CLOSEBACK == "1")
                 {
-                    fc2.DoShow(null, url);
+                    formBaseCef.DoShow(null, url);
                     this.GotoUrl(AllConfig.STARTURL);
                 }
                 else
                 {
-                    fc2.DoShow(cefWebBrowser1, url);
+                    formBaseCef.DoShow(cefWebBrowser1, url);
                 }
             }
         }

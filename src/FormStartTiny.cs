@@ -320,8 +320,8 @@ namespace WebGameShellCef1
             {
                 return;
             }
-            // Setting closee first means the later close of this form skips the quit confirmation.
-            this.closee = true;
+            // Setting isRealClose first means the later close of this form skips the quit confirmation.
+            this.isRealClose = true;
             this.isExpandState = true;
 
             // startState is cleared before hiding so other code sees that the launcher has handed
@@ -333,8 +333,8 @@ namespace WebGameShellCef1
 
             if (Program.IS_USE_CEF)
             {
-                FormBaseCef fc2 = new FormBaseCef();
-                fc2.FormClosed += FormBaseClosedHandler;
+                FormBaseCef formBaseCef = new FormBaseCef();
+                formBaseCef.FormClosed += FormBaseClosedHandler;
 
                 cefWebBrowser1.Visible = true;
 
@@ -342,14 +342,14 @@ namespace WebGameShellCef1
                 {
                     // A browser hidden since the start (start URL on the command line) has not been
                     // created yet; its page is then STARTURL.
-                    fc2.DoShow(null, this.cefWebBrowser1.WebBrowser.CefBrowser != null ? this.cefWebBrowser1.WebBrowser.CefBrowser.GetMainFrame().Url : AllConfig.STARTURL);
+                    formBaseCef.DoShow(null, this.cefWebBrowser1.WebBrowser.CefBrowser != null ? this.cefWebBrowser1.WebBrowser.CefBrowser.GetMainFrame().Url : AllConfig.STARTURL);
                     this.GotoUrl(AllConfig.STARTURL);
                 }
                 else
                 {
                     // Without CLOSEBACK the control itself moves to the game window, so the game
                     // window receives no URL.
-                    fc2.DoShow(cefWebBrowser1, null);
+                    formBaseCef.DoShow(cefWebBrowser1, null);
                 }
             }
         }
@@ -371,7 +371,7 @@ namespace WebGameShellCef1
         }
         /// <summary>
         /// Clears the session's server, player and account before showing the launcher again;
-        /// closee stays true, so closing it later no longer asks for confirmation.
+        /// isRealClose stays true, so closing it later no longer asks for confirmation.
         /// </summary>
         public void UnExpand()
         {
@@ -393,19 +393,19 @@ namespace WebGameShellCef1
             this.timer1.Stop();
         }
 
-        bool closee = false;
+        bool isRealClose = false;
         /// <summary>
-        /// Asks for confirmation only on the first user close; Yes sets closee so the close goes
+        /// Asks for confirmation only on the first user close; Yes sets isRealClose so the close goes
         /// ahead, and No cancels it.
         /// </summary>
         private void FormStartTiny_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (!closee)
+            if (!isRealClose)
             {
                 DialogResult dr = MessageBox.Show("确定退出吗？", "提示", MessageBoxButtons.YesNo);
                 if (dr == DialogResult.Yes)
                 {
-                    closee = true;
+                    isRealClose = true;
                 }
                 else
                 {

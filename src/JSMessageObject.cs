@@ -32,10 +32,10 @@ namespace WebGameShellCef1 {
         /// nothing. When cef is true, no action runs here.
         /// </summary>
         public string JS2CSharp(string msgstr, bool cef) {
-            string a = "";
+            string ret = "";
             try {
                 if (string.IsNullOrEmpty(msgstr)) {
-                    return a;
+                    return ret;
                 }
 
                 Boolean IsCef = false;
@@ -43,7 +43,7 @@ namespace WebGameShellCef1 {
                 int msgno = SelfGetInt(arr, 0);
 
                 if (msgno == CHECK) {
-                    a = "1";
+                    ret = "1";
                 }
                 else if (msgno == LIGHTING) {
                     if (cef) {
@@ -95,15 +95,15 @@ namespace WebGameShellCef1 {
                     // The whole original string is sent, so the receiver has to split it again.
                     message.Arguments.SetString(0, msgstr);
                     CefV8Context.GetCurrentContext().GetBrowser().GetMainFrame().SendProcessMessage(CefProcessId.Browser, message);
-                    a = "1";
+                    ret = "1";
                 }
 
             }
             catch (Exception ex) {
-                a = "";
+                ret = "";
                 Tool.LogError(ex);
             }
-            return a;
+            return ret;
         }
 
         /// <summary>
@@ -159,22 +159,22 @@ namespace WebGameShellCef1 {
 
         //氣泡
         private void DoBubble(string[] arr) {
-            // Example "1002|u|t|100|200|1": the tip is at (100,200) and the tip is centred.
+            // Example "1002|t|c|5000|1|0": title t, text c, 5000 ms, info icon, in any window state.
             // Missing numbers become 0 and missing strings become null.
-            string Url = this.SelfGetString(arr, 1);
-            string Text = this.SelfGetString(arr, 2);
-            int X = this.SelfGetInt(arr, 3);   //氣泡尖端x坐標
-            int Y = this.SelfGetInt(arr, 4);   //氣泡尖端y坐標
-            int flip = this.SelfGetInt(arr, 5);  //0:以(x,y)為底左尖角  1:以(x,y)為底中間尖角  2: 以(x,y)為底右尖角
+            string title = this.SelfGetString(arr, 1);
+            string context = this.SelfGetString(arr, 2);
+            int time = this.SelfGetInt(arr, 3);
+            int icontype = this.SelfGetInt(arr, 4);
+            int showtype = this.SelfGetInt(arr, 5);
             // Only the first matching form type is used. Any other form type shows nothing.
             if (this.form is FormBase) {
-                (this.form as FormBase).ShowBubble(Url, Text, X, Y, flip);
+                (this.form as FormBase).ShowBubble(title, context, time, icontype, showtype);
             }
             else if (this.form is FormBaseCef) {
-                (this.form as FormBaseCef).ShowBubble(Url, Text, X, Y, flip);
+                (this.form as FormBaseCef).ShowBubble(title, context, time, icontype, showtype);
             }
             else if (this.form is FormNormalCef) { //cef的情况下
-                (this.form as FormNormalCef).ShowBubble(Url, Text, X, Y, flip);
+                (this.form as FormNormalCef).ShowBubble(title, context, time, icontype, showtype);
             }
         }
 
@@ -258,22 +258,22 @@ namespace WebGameShellCef1 {
         /// Gives 0 when the field is missing or is not an integer.
         /// </summary>
         private int SelfGetInt(string[] arr, int idx) {
-            int a = 0;
-            if (idx < arr.Length && !(int.TryParse(arr[idx], out a))) {
-                a = 0;
+            int ret = 0;
+            if (idx < arr.Length && !(int.TryParse(arr[idx], out ret))) {
+                ret = 0;
             }
-            return a;
+            return ret;
         }
 
         /// <summary>
         /// Negative or non-numeric text gives 0, so "-5" gives 0.
         /// </summary>
         private uint SelfGetUInt(string[] arr, int idx) {
-            uint a = 0;
-            if (idx < arr.Length && !(uint.TryParse(arr[idx], out a))) {
-                a = 0;
+            uint ret = 0;
+            if (idx < arr.Length && !(uint.TryParse(arr[idx], out ret))) {
+                ret = 0;
             }
-            return a;
+            return ret;
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace WebGameShellCef1 {
     class MsgHandler : INamedPipeClientCallBack {
 
         private FormBaseCef form = null;
-        private Form forms = null;
+        private Form formStart = null;
         private NamedPipeClient pipe = null;
         public string openID = "";
         public string openKey = "";
@@ -55,7 +55,7 @@ namespace WebGameShellCef1 {
         }
 
         public void SetFormStart(Form f) {
-            this.forms = f;
+            this.formStart = f;
         }
 
         /// <summary>
@@ -118,15 +118,15 @@ namespace WebGameShellCef1 {
                     }
                 }
             }
-            else if (this.forms != null) {
+            else if (this.formStart != null) {
                 if (visible == 0) {
-                    if (this.forms.Visible) {
-                        this.forms.Visible = false;
+                    if (this.formStart.Visible) {
+                        this.formStart.Visible = false;
                     }
                 }
                 else {
-                    if (!this.forms.Visible) {
-                        this.forms.Visible = true;
+                    if (!this.formStart.Visible) {
+                        this.formStart.Visible = true;
                     }
                 }
             }
@@ -136,8 +136,8 @@ namespace WebGameShellCef1 {
             if (this.form != null) {
                 this.form.BringToFront();
             }
-            else if (this.forms != null) {
-                this.forms.BringToFront();
+            else if (this.formStart != null) {
+                this.formStart.BringToFront();
             }
         }
 

@@ -282,7 +282,7 @@ namespace WebGameShellCef1.Tests
                     }
                     if (FormStartTiny.Ins != null)
                     {
-                        FormStartTiny.Ins.GetType().GetField("closee", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(FormStartTiny.Ins, true);
+                        FormStartTiny.Ins.GetType().GetField("isRealClose", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(FormStartTiny.Ins, true);
                     }
                 });
                 // From a timer tick: after two modal loops, Mono ignores an Exit that arrives through Invoke.
